@@ -1,0 +1,9 @@
+namespace TALLETIA
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class ClsIntegracionEnvio
+    {
+    }
+}
