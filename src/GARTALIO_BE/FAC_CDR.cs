@@ -1,0 +1,6 @@
+namespace GARTALIO_BE
+{
+    public class FAC_CDR
+    {
+    }
+}
