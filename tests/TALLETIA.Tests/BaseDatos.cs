@@ -1,4 +1,6 @@
+using MySqlConnector;
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -30,7 +32,8 @@ namespace TALLETIA.Tests
         /// <summary>Ejecuta SQL con el cliente mysql (admite DELIMITER).</summary>
         public static void Ejecutar(string sql)
         {
-            ProcessStartInfo inicio = new ProcessStartInfo("mysql", "-h 127.0.0.1 -u talletia -ptalletia talletia")
+            MySqlConnectionStringBuilder cadena = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["mysql"].ConnectionString);
+            ProcessStartInfo inicio = new ProcessStartInfo("mysql", $"-h {cadena.Server} -P {cadena.Port} -u {cadena.UserID} -p{cadena.Password} {cadena.Database}")
             {
                 RedirectStandardInput = true,
                 RedirectStandardError = true,
