@@ -49,3 +49,8 @@ INSERT INTO tbl_parametros (COD_CLIENTE, COD_PARAMETRO, TXT_VALOR_PARAMETRO) VAL
 (1, '042', '/var/tmp/talletia/procesados/'),
 (1, '043', '/var/tmp/talletia/observados/'),
 (1, '044', '/var/tmp/talletia/errores/');
+
+-- Usuario del portal del cliente local y las opciones que ve
+INSERT INTO tbl_usuario (COD_USUARIO, TXT_PASSWORD, COD_CLIENTE) VALUES ('admin', 'admin', 1);
+INSERT INTO tbl_usuario_opcion (COD_USUARIO, ID_OPCION) VALUES
+('admin', 1), ('admin', 2), ('admin', 11), ('admin', 12), ('admin', 21), ('admin', 22), ('admin', 23);
