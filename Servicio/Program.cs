@@ -29,6 +29,11 @@ namespace Servicio
             foreach (PropertyInfo propiedad in typeof(FAC_PARAMETROS).GetProperties())
                 _log.Info("  " + propiedad.Name + " = " + propiedad.GetValue(parametros));
 
+            string tipoLectura = ConfigurationManager.AppSettings["tipo_lectura"];
+            _log.Info("Etapa 1: lectura de archivos de los clientes (" + tipoLectura + ")");
+            ClsIntegracionLectura.VerificarYLeer(tipoLectura);
+            _log.Info("Etapa 1 terminada");
+
             return 0;
         }
     }

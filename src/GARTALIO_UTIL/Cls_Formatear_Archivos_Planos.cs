@@ -1,12 +1,15 @@
-using GARTALIO_BE;
-using System;
-using System.Collections.Generic;
-using System.Data;
+using System.Linq;
 
 namespace GARTALIO_UTIL
 {
     public static class Cls_Formatear_Archivos_Planos
     {
-        public static string RemoveSpecialCharactersForDecimal(string p0) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Deja solo digitos, el punto decimal y el signo menos: "S/ 1,500.00" da "1500.00"; null da "".
+        /// </summary>
+        public static string RemoveSpecialCharactersForDecimal(string valor)
+        {
+            return new string((valor ?? "").Where(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
+        }
     }
 }
