@@ -47,13 +47,13 @@ namespace GARTALIO_DA
         public bool ObjConsulta_Cargar_cabecera_GuiaRemision_DA(ref DataTable Otbl, string codCli) { throw new NotImplementedException(); }
         /// <summary>
         /// Comprobante de un archivo: cabecera y, si vienen, detalles, cuotas, anticipos y retencion
-        /// en una transaccion. Escribe la clave nueva en NUM_CPE; un documento ya registrado
+        /// en una transaccion que se deshace en el servidor si algo falla. Escribe la clave nueva en NUM_CPE; un documento ya registrado
         /// devuelve false con el mensaje.
         /// </summary>
         public bool ObjInsertar_Cpes_Intermedia_DA(FAC_CABECERA_INTER oCabecera, ICollection<FAC_DET_CABECERA_INTER> ldetalles, ICollection<FAC_CREDITO_CUOTA_INTER> lcreditoCuota, ICollection<FAC_ANTICIPO_INTER> lanticipos, ref string mensaje)
         {
             List<MySqlParameter> parametros = new List<MySqlParameter>();
-            StringBuilder sql = new StringBuilder("START TRANSACTION;");
+            StringBuilder sql = new StringBuilder("BEGIN NOT ATOMIC DECLARE EXIT HANDLER FOR SQLEXCEPTION BEGIN ROLLBACK; RESIGNAL; END; START TRANSACTION;");
             sql.Append(InsertFila(Esquema("tbl_inter_cabecera"), "", "", oCabecera, "c", parametros));
             DataTable esquemaDetalle = Esquema("tbl_inter_detalle");
             int i = 0;
@@ -83,7 +83,7 @@ namespace GARTALIO_DA
                 parametros.Add(new MySqlParameter("@rb", Monto(oCabecera.RETENCION_BASE)));
                 parametros.Add(new MySqlParameter("@rm", Monto(oCabecera.RETENCION_MONTO)));
             }
-            sql.Append("COMMIT; SELECT LAST_INSERT_ID() AS NUM_CPE_INTERMEDIA;");
+            sql.Append("COMMIT; END; SELECT LAST_INSERT_ID() AS NUM_CPE_INTERMEDIA;");
             return Registrar(oCabecera, sql.ToString(), parametros, ref mensaje);
         }
 

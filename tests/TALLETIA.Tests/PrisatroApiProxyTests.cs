@@ -9,6 +9,11 @@ namespace TALLETIA.Tests
     /// </summary>
     public class PrisatroApiProxyTests
     {
+        public PrisatroApiProxyTests()
+        {
+            BaseDatos.Reiniciar();
+        }
+
         [Fact]
         public void SendBillService_Aceptado_DevuelveTrueConLaRespuesta_Rechazado_False()
         {
