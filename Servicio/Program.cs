@@ -1,6 +1,7 @@
 using GARTALIO_BE;
 using log4net;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Reflection;
 using TALLETIA;
@@ -29,7 +30,57 @@ namespace Servicio
             foreach (PropertyInfo propiedad in typeof(FAC_PARAMETROS).GetProperties())
                 _log.Info("  " + propiedad.Name + " = " + propiedad.GetValue(parametros));
 
+            CargarAlPortal(cliente);
+
             return 0;
+        }
+
+        /// <summary>
+        /// Etapa 2: carga al portal lo pendiente de la BD intermedia (UBL 2.1) y del facturador web, con
+        /// sus guias de remision, y lo marca cargado.
+        /// </summary>
+        private static void CargarAlPortal(string cliente)
+        {
+            Cls_Proceso_Carga_BL carga = new Cls_Proceso_Carga_BL();
+            cls_Proceso_CargaWS_BL portal = new cls_Proceso_CargaWS_BL();
+            List<WS_FAC_CABECERA_INTER_BE> cabeceras = new List<WS_FAC_CABECERA_INTER_BE>();
+            List<WS_FAC_DET_CABECERA_INTER_BE> detalles = new List<WS_FAC_DET_CABECERA_INTER_BE>();
+            List<WS_FAC_ANTICIPO_INTER_BE> anticipos = new List<WS_FAC_ANTICIPO_INTER_BE>();
+            List<WS_FAC_CREDITO_CUOTA_INTER_BE> cuotas = new List<WS_FAC_CREDITO_CUOTA_INTER_BE>();
+            try
+            {
+                carga.InicioCargadeCpes_Intermedia_BL(ref cabeceras, ref detalles, ref anticipos, ref cuotas, cliente);
+                if (cabeceras.Count > 0)
+                {
+                    bool insertado = portal.Obj_Insertar_Cabecera_Intermedia_Portal_UBL_2_1_BL(cabeceras, detalles, cuotas, anticipos);
+                    carga.ActualizarFlagCarga_Intermedia_BL(cabeceras);
+                    _log.Info("BD intermedia: " + cabeceras.Count + " comprobantes cargados al portal" + (insertado ? "" : " (alguno con error)"));
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Fallo la carga de la BD intermedia al portal", ex);
+            }
+
+            List<FAC_CABECERA_INTER> fCabeceras = new List<FAC_CABECERA_INTER>();
+            List<FAC_DET_CABECERA_INTER> fDetalles = new List<FAC_DET_CABECERA_INTER>();
+            List<FAC_CREDITO_CUOTA> fCuotas = new List<FAC_CREDITO_CUOTA>();
+            List<FAC_ANTICIPO> fAnticipos = new List<FAC_ANTICIPO>();
+            carga.InicioCarga_Cpes_Facturador_BL(ref fCabeceras, ref fDetalles, ref fCuotas, ref fAnticipos, cliente);
+            if (fCabeceras.Count > 0)
+            {
+                bool insertado = portal.Obj_Insertar_Cabecera_Facturador_PortalBL(fCabeceras, fDetalles);
+                carga.objActualizar_Flag_Carga_Facturador_BL(fCabeceras);
+                _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (insertado ? "" : " (el ultimo con error)"));
+            }
+
+            ICollection<FAC_CABECERA_GUIA_REMISION> guias = new List<FAC_CABECERA_GUIA_REMISION>();
+            carga.InicioCarga_Cpes_Facturador_GuiaRemision_BL(ref guias, cliente);
+            foreach (FAC_CABECERA_GUIA_REMISION guia in guias)
+                if (!carga.objActualizar_Flag_Carga_Facturador_GuiaRemision_BL(guia.FK_NUM_CPE_INTERMEDIA))
+                    _log.Error("No se cargo al portal la guia " + guia.TXT_SERIE + "-" + guia.TXT_CORRELATIVO);
+            if (guias.Count > 0)
+                _log.Info("Facturador web: " + guias.Count + " guias de remision cargadas al portal");
         }
     }
 }

@@ -218,7 +218,7 @@ namespace TALLETIA
                     // not exports.
                     rpta =
                     objdaProcesoMigracion2.ObjInsertar_Cabecera_Facturador_Portal_DA(
-                        lcabeceraWS[i].NUM_CPE,
+                        lcabeceraWS[i].FK_NUM_CPE_INTERMEDIA,
                         lcabeceraWS[i].COD_TIP_CPE,
                         lcabeceraWS[i].COD_MND,
                         lcabeceraWS[i].COD_ESTADO_DOC,
@@ -330,13 +330,13 @@ namespace TALLETIA
                     { ClsLog.Debug("error al insertar cabecera" + i); }
 
                     // Details are linked to the key returned for this header. The header is only
-                    // matched by NUM_CPE, and that same value is then converted to int as the
+                    // matched by FK_NUM_CPE_INTERMEDIA, and that same value is then converted to int as the
                     // detail's foreign key.
                     if (flag_retorno_cab != 0)
                     {
                         for (int j = 0; j < ldetallesWS.Count; j++)
                         {
-                            if (lcabeceraWS[i].NUM_CPE == ldetallesWS[j].FKINTERMEDIA)
+                            if (lcabeceraWS[i].FK_NUM_CPE_INTERMEDIA == ldetallesWS[j].FKINTERMEDIA)
                             {
                                 objdaProcesoMigracion2.ObjInsertar_DetCabecera_Facturador_Portal_DA(
                                     Convert.ToInt32(ldetallesWS[j].NUM_LIN_ITEM),
