@@ -50,12 +50,10 @@ namespace Servicio
             try
             {
                 carga.InicioCargadeCpes_Intermedia_BL(ref cabeceras, ref detalles, ref anticipos, ref cuotas, cliente);
+                bool insertado = cabeceras.Count == 0 || portal.Obj_Insertar_Cabecera_Intermedia_Portal_UBL_2_1_BL(cabeceras, detalles, cuotas, anticipos);
                 if (cabeceras.Count > 0)
-                {
-                    bool insertado = portal.Obj_Insertar_Cabecera_Intermedia_Portal_UBL_2_1_BL(cabeceras, detalles, cuotas, anticipos);
                     carga.ActualizarFlagCarga_Intermedia_BL(cabeceras);
-                    _log.Info("BD intermedia: " + cabeceras.Count + " comprobantes cargados al portal" + (insertado ? "" : " (alguno con error)"));
-                }
+                _log.Info("BD intermedia: " + cabeceras.Count + " comprobantes cargados al portal" + (insertado ? "" : " (alguno con error)"));
             }
             catch (Exception ex)
             {
@@ -67,20 +65,17 @@ namespace Servicio
             List<FAC_CREDITO_CUOTA> fCuotas = new List<FAC_CREDITO_CUOTA>();
             List<FAC_ANTICIPO> fAnticipos = new List<FAC_ANTICIPO>();
             carga.InicioCarga_Cpes_Facturador_BL(ref fCabeceras, ref fDetalles, ref fCuotas, ref fAnticipos, cliente);
+            bool cargado = fCabeceras.Count == 0 || portal.Obj_Insertar_Cabecera_Facturador_PortalBL(fCabeceras, fDetalles);
             if (fCabeceras.Count > 0)
-            {
-                bool insertado = portal.Obj_Insertar_Cabecera_Facturador_PortalBL(fCabeceras, fDetalles);
                 carga.objActualizar_Flag_Carga_Facturador_BL(fCabeceras);
-                _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (insertado ? "" : " (el ultimo con error)"));
-            }
+            _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (cargado ? "" : " (el ultimo con error)"));
 
             ICollection<FAC_CABECERA_GUIA_REMISION> guias = new List<FAC_CABECERA_GUIA_REMISION>();
             carga.InicioCarga_Cpes_Facturador_GuiaRemision_BL(ref guias, cliente);
             foreach (FAC_CABECERA_GUIA_REMISION guia in guias)
                 if (!carga.objActualizar_Flag_Carga_Facturador_GuiaRemision_BL(guia.FK_NUM_CPE_INTERMEDIA))
                     _log.Error("No se cargo al portal la guia " + guia.TXT_SERIE + "-" + guia.TXT_CORRELATIVO);
-            if (guias.Count > 0)
-                _log.Info("Facturador web: " + guias.Count + " guias de remision cargadas al portal");
+            _log.Info("Facturador web: " + guias.Count + " guias de remision cargadas al portal");
         }
     }
 }
