@@ -40,9 +40,9 @@ namespace GARTALIO_DA
 
         /// <summary>
         /// Arma "INSERT INTO tabla (campos) VALUES (...)" con los valores en el orden de los campos y
-        /// agrega sus parametros a pars. Un valor nulo, o vacio en una columna de fecha o numerica, se
-        /// omite y la columna toma su valor por defecto; las fechas en texto (incluida la fecha cero)
-        /// se leen con la cultura actual, la misma con que el llamador las escribio.
+        /// agrega sus parametros a pars. Un valor nulo, o vacio o fecha cero en una columna de fecha o
+        /// numerica, se omite y la columna toma su valor por defecto; las fechas en texto se leen con la
+        /// cultura actual, la misma con que el llamador las escribio.
         /// </summary>
         internal static string Insert(string tabla, string campos, List<MySqlParameter> pars, params object[] valores)
         {
