@@ -203,12 +203,12 @@ namespace GARTALIO_DA
         /// <summary>
         /// Inserta cada comprobante de la BD intermedia con sus lineas (FKNUM_CPE), cuotas y anticipos
         /// (NUM_CPE) y su retencion, en una transaccion por comprobante. Una comunicacion de baja (COD_IDEN_CB)
-        /// no es un comprobante nuevo: marca la baja en el comprobante ya cargado. Devuelve false si alguno fallo.
+        /// no es un comprobante nuevo: marca la baja en el comprobante ya cargado (despues de los comprobantes). Devuelve false si alguno fallo.
         /// </summary>
         public bool ObjInsertarCabecera_Intermedia_Portal_UBL_2_1_DA(List<WS_FAC_CABECERA_INTER_BE> lcabeceraWS, List<WS_FAC_DET_CABECERA_INTER_BE> ldetallesWS, List<WS_FAC_CREDITO_CUOTA_INTER_BE> lcreditocuotaWS, List<WS_FAC_ANTICIPO_INTER_BE> lAnticipoWS)
         {
             bool resultado = true;
-            foreach (WS_FAC_CABECERA_INTER_BE c in lcabeceraWS)
+            foreach (WS_FAC_CABECERA_INTER_BE c in lcabeceraWS.OrderBy(c => string.IsNullOrEmpty(c.COD_IDEN_CB) ? 0 : 1))
             {
                 try
                 {

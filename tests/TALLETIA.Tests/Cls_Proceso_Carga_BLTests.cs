@@ -95,11 +95,11 @@ namespace TALLETIA.Tests
         }
 
         [Fact]
-        public void CargaIntermediaUbl21_ComunicacionDeBaja_MarcaElComprobanteYaCargado()
+        public void CargaIntermediaUbl21_ComunicacionDeBaja_MarcaElComprobanteAunqueLlegueAntes()
         {
             BaseDatos.Ejecutar(DocIntermedio(7, "00000001")
                 + "INSERT INTO tbl_inter_cabecera (NUM_CPE_INTERMEDIA, COD_CLIENTE_EMIS, COD_TIP_CPE, TXT_SERIE, TXT_CORRELATIVO, COD_IDEN_CB, FLAG_CARGA, FEC_EMIS, FEC_GENER_BAJA, TXT_DESCR_MOTIVO_BAJA) "
-                + "VALUES (9, '1', '01', 'F501', '00000001', 'RA', 2, '2026-12-10', '2026-12-12', 'ERROR EN RUC');");
+                + "VALUES (6, '1', '01', 'F501', '00000001', 'RA', 2, '2026-12-10', '2026-12-12', 'ERROR EN RUC');");
             List<WS_FAC_CABECERA_INTER_BE> cabeceras = new List<WS_FAC_CABECERA_INTER_BE>();
             List<WS_FAC_DET_CABECERA_INTER_BE> detalles = new List<WS_FAC_DET_CABECERA_INTER_BE>();
             List<WS_FAC_ANTICIPO_INTER_BE> anticipos = new List<WS_FAC_ANTICIPO_INTER_BE>();
