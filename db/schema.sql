@@ -336,6 +336,7 @@ INSERT INTO tbl_extension_archivo (COD_EXTENSION, TXT_EXTENSION) VALUES (1, '.tx
 
 -- Portal y facturador web: cabeceras, detalles, cuotas, anticipos, retencion, guias y resumenes
 -- Portal: cabecera del comprobante (NUM_CPE); FK_NUM_CPE_INTERMEDIA es la clave en el origen (BD intermedia o facturador)
+-- Sus hijas (detalle, cuotas, anticipos, retencion) no llevan autoincremento: la carga las enlaza con LAST_INSERT_ID().
 DROP TABLE IF EXISTS tbl_cpe_cabecera;
 CREATE TABLE tbl_cpe_cabecera (
   NUM_CPE INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
