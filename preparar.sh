@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Prepara esta maquina: instala y arranca MariaDB si hace falta, crea la base "talletia" y su
 # usuario, carga el esquema con el cliente local (siempre con --reiniciar, si no solo cuando
-# la base esta vacia), y arranca el servidor SMTP local (2525) y los stand-ins de stubs/ (5080).
+# la base esta vacia), copia plantillas/ a /var/tmp/talletia/plantillas, y arranca el servidor
+# SMTP local (2525) y los stand-ins de stubs/ (5080).
 set -euo pipefail
 cd "$(dirname "$0")"
 export DEBIAN_FRONTEND=noninteractive
@@ -23,7 +24,8 @@ if [ "${1:-}" = "--reiniciar" ] || ! mysql --protocol=socket talletia -e "SELECT
   cat db/schema.sql db/cliente_local.sql | mysql --protocol=socket talletia
 fi
 
-mkdir -p /var/tmp/talletia
+mkdir -p /var/tmp/talletia/plantillas
+cp plantillas/* /var/tmp/talletia/plantillas/
 if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
   (nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox /var/tmp/talletia/buzon >/var/tmp/talletia/smtp.log 2>&1 &)
 fi

@@ -29,6 +29,19 @@ namespace Servicio
             foreach (PropertyInfo propiedad in typeof(FAC_PARAMETROS).GetProperties())
                 _log.Info("  " + propiedad.Name + " = " + propiedad.GetValue(parametros));
 
+            _log.Info("Etapa 4: correo a los adquirientes, resultado: " + ClsEnvio_Correo_BL.EnvioCorreo(cliente));
+            string horas = ConfigurationManager.AppSettings["horas_en_proceso"] ?? "24";
+            string correos = ConfigurationManager.AppSettings["correos_notificacion"] ?? parametros.VEmail_Contribuyente;
+            try
+            {
+                Cls_Consulta_BD_Notificaciones_BL.ObtenerCantidadDeDocumentosEnProceso(horas, correos, horas);
+                _log.Info("Etapa 4: alerta de documentos en proceso mas de " + horas + " horas revisada, correos: " + correos);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Etapa 4: fallo la alerta de documentos en proceso", ex);
+            }
+
             return 0;
         }
     }

@@ -11,7 +11,12 @@ namespace GARTALIO_DA
         public bool ActualizarFlag_RespDA(string p0, string p1, string p2, string p3, string codCli) { throw new NotImplementedException(); }
         public bool ActualizarFlag_RespRetencionDA(string cod_tip_cpe, string est_proceso, string fk_num_cpe_intermedia, string codCli) { throw new NotImplementedException(); }
         public bool ConsultaCantidadComunicacionesBaja_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadCorreosPendientes_DA(ref DataTable oData) { throw new NotImplementedException(); }
+        /// <summary>Documentos con el correo pendiente, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadCorreosPendientes_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera " +
+                "WHERE COD_ESTADO_SUNAT IN ('101', '105') AND FLAG_CORREO = '0' GROUP BY COD_CLIENTE_EMIS");
+        }
         public bool ConsultaCantidadCpesGuiaRemisionPorCargar_DA(ref DataTable oData) { throw new NotImplementedException(); }
         public bool ConsultaCantidadCpesGuiaRemisionPorDeclarar_DA(ref DataTable oData) { throw new NotImplementedException(); }
         public bool ConsultaCantidadCpesPorDeclarar_DA(ref DataTable oData) { throw new NotImplementedException(); }

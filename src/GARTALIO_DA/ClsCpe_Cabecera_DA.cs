@@ -1,4 +1,5 @@
 using GARTALIO_BE;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,7 +18,14 @@ namespace GARTALIO_DA
         public bool ObtenerCabeceraResumenBolDA(ref DataTable dt, ref DataTable dtParametroNumCpeIntermedia, string pfechaemision, string codCli) { throw new NotImplementedException(); }
         public bool ObtenerCabecera_ComunicacionBajaDA(ref DataTable dt, string TipoCpe, string fechaemis_min, string fechagen_baja, string pcodcli) { throw new NotImplementedException(); }
         public bool ObtenerCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
-        public bool ObtenerConteoRegistrosProcesoDA(string p0, ref DataTable dtLotes) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Cuenta (inProc) los documentos aun sin respuesta de SUNAT recibidos antes de fechaCorte; sin fila cuando no hay.
+        /// </summary>
+        public bool ObtenerConteoRegistrosProcesoDA(string fechaCorte, ref DataTable dtLotes)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dtLotes, "SELECT COUNT(*) AS inProc FROM tbl_cpe_cabecera " +
+                "WHERE COD_ESTADO_DOC = '01' AND FEC_RECP_DOC1 < @corte HAVING COUNT(*) > 0", new MySqlParameter("@corte", fechaCorte));
+        }
         public bool ObtenerCreditoCuotaDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
         public bool ObtenerDetCabeceraDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
         public bool ObtenerDetCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
