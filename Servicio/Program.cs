@@ -1,6 +1,7 @@
 using GARTALIO_BE;
 using log4net;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Reflection;
 using TALLETIA;
@@ -40,6 +41,25 @@ namespace Servicio
             catch (Exception ex)
             {
                 _log.Error("Etapa 4: fallo la alerta de documentos en proceso", ex);
+            }
+
+            Cls_EnvioCpesAlPortal_BL portal = new Cls_EnvioCpesAlPortal_BL();
+            foreach (string escenario in new[] { "01", "02" })
+            {
+                List<FAC_CABECERA> respuestas = new List<FAC_CABECERA>();
+                if (portal.ConsultaResp_EnvioSunat_BL(ref respuestas, cliente, escenario) && respuestas.Count > 0)
+                {
+                    bool devueltas = Cls_Resp_Sunat_FacturadorWeb_BL.ObjUpdateEstado_SUNAT_FACTURADOR_WEB_BL(respuestas);
+                    _log.Info("Etapa 5: escenario " + escenario + ", " + respuestas.Count + " respuestas al facturador web: " + devueltas
+                        + ", marcadas: " + (devueltas && portal.ActualizarFlag_RespBL(respuestas, cliente)));
+                }
+            }
+            List<FAC_CABECERA_RET_BE> retenciones = new List<FAC_CABECERA_RET_BE>();
+            if (portal.ConsultaResp_EnvioSunat_Retencion_BL(ref retenciones, cliente) && retenciones.Count > 0)
+            {
+                bool devueltas = new Cls_Resp_Sunat_FacturadorWeb_BL().ObjUpdateEstadoRetencion_SUNAT_FACTURADOR_WEB_BL(retenciones);
+                _log.Info("Etapa 5: " + retenciones.Count + " respuestas de retenciones al facturador web: " + devueltas
+                    + ", marcadas: " + (devueltas && portal.ActualizarFlag_RespRetencionBL(retenciones, cliente)));
             }
 
             return 0;

@@ -8,21 +8,67 @@ namespace GARTALIO_DA
 {
     public class ClsConsultasMysql_DA
     {
-        public bool ActualizarFlag_RespDA(string p0, string p1, string p2, string p3, string codCli) { throw new NotImplementedException(); }
-        public bool ActualizarFlag_RespRetencionDA(string cod_tip_cpe, string est_proceso, string fk_num_cpe_intermedia, string codCli) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadComunicacionesBaja_DA(ref DataTable oData) { throw new NotImplementedException(); }
+        /// <summary>Marca la respuesta del documento como devuelta al facturador web.</summary>
+        public bool ActualizarFlag_RespDA(string cod_tip_cpe, string est_proceso, string num_cpe, string fk_num_cpe_intermedia, string codCli)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET FLAG_RETORNO_RESP = '1' WHERE NUM_CPE = @num AND COD_TIP_CPE = @tip AND COD_CLIENTE_EMIS = @cli",
+                new MySqlParameter("@num", num_cpe), new MySqlParameter("@tip", cod_tip_cpe), new MySqlParameter("@cli", codCli));
+        }
+        /// <summary>Marca la respuesta de la retencion como devuelta al facturador web.</summary>
+        public bool ActualizarFlag_RespRetencionDA(string cod_tip_cpe, string est_proceso, string fk_num_cpe_intermedia, string codCli)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera_ret SET FLAG_RETORNO_RESP = '1' WHERE FK_NUM_CPE_INTERMEDIA = @fk AND COD_TIP_CPE = @tip AND COD_CLIENTE_EMIS = @cli",
+                new MySqlParameter("@fk", fk_num_cpe_intermedia), new MySqlParameter("@tip", cod_tip_cpe), new MySqlParameter("@cli", codCli));
+        }
+        /// <summary>Documentos de serie F con baja pedida aun sin comunicar, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadComunicacionesBaja_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera " +
+                "WHERE TXT_SERIE LIKE 'F%' AND FEC_GENER_BAJA > '1900-01-01' AND IFNULL(TICKET_ID_RECEP_SUNAT, '') = '' AND COD_ESTADO_SUNAT <> '105' GROUP BY COD_CLIENTE_EMIS");
+        }
         /// <summary>Documentos con el correo pendiente, por cliente; sin filas cuando no hay.</summary>
         public bool ConsultaCantidadCorreosPendientes_DA(ref DataTable oData)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera " +
                 "WHERE COD_ESTADO_SUNAT IN ('101', '105') AND FLAG_CORREO = '0' GROUP BY COD_CLIENTE_EMIS");
         }
-        public bool ConsultaCantidadCpesGuiaRemisionPorCargar_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadCpesGuiaRemisionPorDeclarar_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadCpesPorDeclarar_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadCpesPorGenerarResumen_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadTicketsBaja_DA(ref DataTable oData) { throw new NotImplementedException(); }
-        public bool ConsultaCantidadTicketsResumPendientes_DA(ref DataTable oData) { throw new NotImplementedException(); }
+        /// <summary>Guias del facturador web aun sin cargar al portal, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadCpesGuiaRemisionPorCargar_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT ID_EMISOR AS COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_fact_guia_remision WHERE FLAG_CARGA = '0' GROUP BY ID_EMISOR");
+        }
+        /// <summary>Guias del portal aun sin respuesta de SUNAT, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadCpesGuiaRemisionPorDeclarar_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera_guia_remision " +
+                "WHERE COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT = '' GROUP BY COD_CLIENTE_EMIS");
+        }
+        /// <summary>Facturas y notas de serie F aun sin respuesta de SUNAT, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadCpesPorDeclarar_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera WHERE COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT = '' " +
+                "AND (COD_TIP_CPE = '01' OR (COD_TIP_CPE IN ('07', '08') AND TXT_SERIE LIKE 'F%')) GROUP BY COD_CLIENTE_EMIS");
+        }
+        /// <summary>Boletas y notas de serie B aun fuera de un resumen (sin ticket), por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadCpesPorGenerarResumen_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(*) AS CANTIDAD FROM tbl_cpe_cabecera WHERE COD_TIP_CPE IN ('03', '07', '08') AND TXT_SERIE LIKE 'B%' " +
+                "AND COD_ESTADO_SUNAT = '' AND IFNULL(TICKET_ID_RECEP_SUNAT, '') = '' GROUP BY COD_CLIENTE_EMIS");
+        }
+        /// <summary>Tickets de comunicaciones de baja aun sin verificar, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadTicketsBaja_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(DISTINCT TICKET_ID_RECEP_SUNAT) AS CANTIDAD FROM tbl_cpe_cabecera WHERE TXT_SERIE LIKE 'F%' " +
+                "AND FEC_GENER_BAJA > '1900-01-01' AND IFNULL(TICKET_ID_RECEP_SUNAT, '') <> '' AND COD_ESTADO_SUNAT <> '105' GROUP BY COD_CLIENTE_EMIS");
+        }
+        /// <summary>Tickets de resumenes diarios aun sin verificar, por cliente; sin filas cuando no hay.</summary>
+        public bool ConsultaCantidadTicketsResumPendientes_DA(ref DataTable oData)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT COD_CLIENTE_EMIS, COUNT(DISTINCT TICKET_ID_RECEP_SUNAT) AS CANTIDAD FROM tbl_cpe_cabecera WHERE TXT_SERIE LIKE 'B%' " +
+                "AND IFNULL(TICKET_ID_RECEP_SUNAT, '') <> '' AND COD_ESTADO_SUNAT = '' GROUP BY COD_CLIENTE_EMIS");
+        }
         public bool ConsultaClientesInter_DA(ref DataTable oData)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT * FROM tbl_cliente ORDER BY COD_CLIENTE");
@@ -70,11 +116,46 @@ namespace GARTALIO_DA
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "INSERT INTO tbl_parametros (COD_CLIENTE, COD_PARAMETRO, TXT_VALOR_PARAMETRO) VALUES " +
                 string.Join(", ", filas) + " ON DUPLICATE KEY UPDATE TXT_VALOR_PARAMETRO = VALUES(TXT_VALOR_PARAMETRO)", parametros.ToArray());
         }
-        public bool ObjConsultaEstado_CpesEnvioSunat_DA(ref DataTable oData, string codCli) { throw new NotImplementedException(); }
-        public bool ObjConsultaEstado_EnvioPortalCpes_DA(ref DataTable listaMysql, string codCli, string cod_escenario) { throw new NotImplementedException(); }
-        public bool ObjConsultaEstado_SUNAT_DA(ref DataTable oData, string codCli) { throw new NotImplementedException(); }
-        public bool ObjConsultaResp_CpesEnvioSunat_DA(ref DataTable listaMysql, string codCli, string cod_escenario) { throw new NotImplementedException(); }
-        public bool ObjConsultaResp_CpesEnvioSunat_Retencion_DA(ref DataTable listaMysql, string codCli) { throw new NotImplementedException(); }
+        /// <summary>Documentos del cliente que esperan la respuesta de SUNAT.</summary>
+        public bool ObjConsultaEstado_CpesEnvioSunat_DA(ref DataTable oData, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT FK_NUM_CPE_INTERMEDIA, COD_ESTADO_SUNAT, COD_ESTADO_DOC, COD_CLIENTE_EMIS FROM tbl_cpe_cabecera " +
+                "WHERE COD_CLIENTE_EMIS = @cli AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT = '' ORDER BY NUM_CPE", new MySqlParameter("@cli", codCli));
+        }
+        /// <summary>Estados de los documentos del cliente en el escenario dado.</summary>
+        public bool ObjConsultaEstado_EnvioPortalCpes_DA(ref DataTable listaMysql, string codCli, string cod_escenario)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref listaMysql, "SELECT FK_NUM_CPE_INTERMEDIA, COD_ESTADO_SUNAT, COD_ESTADO_DOC, COD_CLIENTE_EMIS FROM tbl_cpe_cabecera " +
+                "WHERE COD_CLIENTE_EMIS = @cli AND COD_TIP_ESCENARIO = @esc ORDER BY NUM_CPE", new MySqlParameter("@cli", codCli), new MySqlParameter("@esc", cod_escenario));
+        }
+        /// <summary>Documentos del cliente enviados a SUNAT que aun no tienen respuesta.</summary>
+        public bool ObjConsultaEstado_SUNAT_DA(ref DataTable oData, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT NUM_CPE, COD_TIP_CPE, TXT_SERIE, TXT_CORRELATIVO, FEC_EMIS, FECHA_ENVIO_SUNAT, TICKET_ID_RECEP_SUNAT, FLAG_NUM_INT " +
+                "FROM tbl_cpe_cabecera WHERE COD_CLIENTE_EMIS = @cli AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT = '' AND FECHA_ENVIO_SUNAT IS NOT NULL ORDER BY NUM_CPE",
+                new MySqlParameter("@cli", codCli));
+        }
+        /// <summary>
+        /// Documentos del cliente y escenario venidos del facturador web con respuesta de SUNAT aun no devuelta.
+        /// </summary>
+        public bool ObjConsultaResp_CpesEnvioSunat_DA(ref DataTable listaMysql, string codCli, string cod_escenario)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref listaMysql, "SELECT c.NUM_CPE, c.FK_NUM_CPE_INTERMEDIA, c.COD_TIP_CPE, c.TXT_SERIE, c.TXT_CORRELATIVO, c.COD_TIP_ESCENARIO, " +
+                "c.FECHA_ENVIO_SUNAT, c.TICKET_ID_RECEP_SUNAT, c.FECHA_RECP_SUNAT, c.FEC_GENE_DOC_SUNAT, c.COD_RPTA_ENVIO_SUNAT, c.COD_ESTADO_SUNAT, c.COD_ESTADO_DOC, " +
+                "c.FLAG_NUM_INT, c.FLAG_CORREO, c.COD_IDEN_CB, c.FEC_RECP_DOC2, c.COD_CLIENTE_EMIS, c.TXT_RESP FROM tbl_cpe_cabecera c INNER JOIN tbl_fact_cabecera f " +
+                "ON f.NUM_CPE = c.FK_NUM_CPE_INTERMEDIA AND f.COD_CLIENTE_EMIS = c.COD_CLIENTE_EMIS AND f.COD_TIP_CPE = c.COD_TIP_CPE AND f.TXT_SERIE = c.TXT_SERIE " +
+                "AND f.TXT_CORRELATIVO = c.TXT_CORRELATIVO WHERE c.COD_CLIENTE_EMIS = @cli AND c.COD_TIP_ESCENARIO = @esc AND c.COD_ESTADO_SUNAT <> '' " +
+                "AND c.FLAG_RETORNO_RESP = '0' ORDER BY c.NUM_CPE", new MySqlParameter("@cli", codCli), new MySqlParameter("@esc", cod_escenario));
+        }
+        /// <summary>Retenciones del cliente venidas del facturador web con respuesta de SUNAT aun no devuelta.</summary>
+        public bool ObjConsultaResp_CpesEnvioSunat_Retencion_DA(ref DataTable listaMysql, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref listaMysql, "SELECT r.FK_NUM_CPE_INTERMEDIA, r.COD_TIP_CPE, r.FECHA_ENVIO_SUNAT, r.TICKET_ID_RECEP_SUNAT, " +
+                "r.FECHA_RECP_SUNAT, r.FEC_GENE_DOC_SUNAT, r.COD_RPTA_ENVIO_SUNAT, r.COD_ESTADO_SUNAT, r.COD_ESTADO_DOC, r.FLAG_NUM_INT, r.FEC_RECP_DOC2, r.COD_CLIENTE_EMIS, " +
+                "r.TXT_RESP FROM tbl_cpe_cabecera_ret r INNER JOIN tbl_fact_cabecera_ret f ON f.NUM_CPE = r.FK_NUM_CPE_INTERMEDIA AND f.COD_CLIENTE_EMIS = r.COD_CLIENTE_EMIS " +
+                "AND f.COD_TIP_CPE = r.COD_TIP_CPE AND f.TXT_SERIE = r.TXT_SERIE AND f.TXT_CORRELATIVO = r.TXT_CORRELATIVO WHERE r.COD_CLIENTE_EMIS = @cli " +
+                "AND r.COD_ESTADO_SUNAT <> '' AND r.FLAG_RETORNO_RESP = '0' ORDER BY r.NUM_CPE", new MySqlParameter("@cli", codCli));
+        }
         public bool ObjConsultar_Cliente_DA(ref DataTable oData, string numruc)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref oData, "SELECT * FROM tbl_cliente WHERE NUM_RUC_EMIS = @ruc", new MySqlParameter("@ruc", numruc));
