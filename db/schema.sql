@@ -36,6 +36,15 @@ CREATE TABLE tbl_parametros (
 
 -- Portal: menu, usuarios, catalogos, rutas y errores SUNAT
 
+-- Rutas generales: 001 almacen de documentos
+DROP TABLE IF EXISTS tbl_rutas;
+CREATE TABLE tbl_rutas (
+  COD_PARAMETRO VARCHAR(3) NOT NULL PRIMARY KEY,
+  TXT_VALOR_PARAMETRO VARCHAR(500) NOT NULL
+);
+INSERT INTO tbl_rutas VALUES
+('001', '/var/tmp/talletia/documentos/');
+
 -- BD intermedia y extensiones de archivos
 
 -- Portal y facturador web: cabeceras, detalles, cuotas, anticipos, retencion, guias y resumenes

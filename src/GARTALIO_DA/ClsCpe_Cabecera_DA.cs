@@ -1,4 +1,5 @@
 using GARTALIO_BE;
+using MySqlConnector;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,6 +8,20 @@ namespace GARTALIO_DA
 {
     public class ClsCpe_Cabecera_DA
     {
+        /// <summary>
+        /// Respuesta de SUNAT de un documento de tbl_cpe_cabecera: estados, codigo y texto, fecha de
+        /// recepcion (solo con respuesta) y un intento mas.
+        /// </summary>
+        public bool ActualizarRespuestaSunat_DA(string numCpe, string estadoDoc, string estadoSunat, string codigo, string mensaje)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET COD_ESTADO_DOC = @doc, COD_ESTADO_SUNAT = @sunat, "
+                + "COD_RPTA_ENVIO_SUNAT = @cod, TXT_RPTA_SUNAT = @msg, FECHA_RECP_SUNAT = IF(@doc = '02', NOW(), FECHA_RECP_SUNAT), "
+                + "FLAG_NUM_INT = IFNULL(FLAG_NUM_INT, 0) + 1 WHERE NUM_CPE = @num",
+                new MySqlParameter("@doc", estadoDoc), new MySqlParameter("@sunat", estadoSunat), new MySqlParameter("@cod", codigo),
+                new MySqlParameter("@msg", mensaje), new MySqlParameter("@num", numCpe));
+        }
+
         public bool Actualizar_FechaEnvio_SunatRetencion_DA(string numCpe, string codCli) { throw new NotImplementedException(); }
         public bool Actualizar_FechaEnvio_Sunat_DA(string numCpe) { throw new NotImplementedException(); }
         public bool Actualizar_FechaEnvio_Sunat_GuiaRemision_DA(string numCpe) { throw new NotImplementedException(); }

@@ -1,17 +1,299 @@
 using GARTALIO_BE;
+using GARTALIO_DA;
 using System;
 using System.Collections.Generic;
-using System.Data;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace GARTALIO_UTIL
 {
+    /// <summary>
+    /// Cadena de envio a SUNAT: arma el documento UBL 2.1, lo firma con el certificado del cliente,
+    /// lo guarda (carpeta de firmados y almacen de documentos), lo comprime, lo envia al servicio web
+    /// y guarda la respuesta (CDR) actualizando el documento.
+    /// </summary>
     public class ClsGeneracionXML
     {
-        public bool Envio_Actualizacion_GeneracionXML(FAC_CABECERA cabecera, FAC_PARAMETROS clienteParametros) { throw new NotImplementedException(); }
-        public bool GeneracionXml(FAC_CABECERA cabecera, ICollection<FAC_DET_CABECERA> detalles, ICollection<FAC_CREDITO_CUOTA> creditoCuotas, ICollection<FAC_ANTICIPO> anticipos, FAC_PARAMETROS clienteParametros) { throw new NotImplementedException(); }
+        private static readonly XNamespace cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";
+        private static readonly XNamespace cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
+        private static readonly XNamespace ext = "urn:oasis:names:specification:ubl:schema:xsd:CommonExtensionComponents-2";
+        private static readonly XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
+        private static readonly XNamespace ser = "http://service.sunat.gob.pe";
+        private static readonly XNamespace wsse = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
+        private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+
+        /// <summary>
+        /// Envia el XML ya firmado que esta en la carpeta de firmados y registra la respuesta.
+        /// </summary>
+        public bool Envio_Actualizacion_GeneracionXML(FAC_CABECERA cabecera, FAC_PARAMETROS clienteParametros)
+        {
+            byte[] xml = File.ReadAllBytes(Path.Combine(clienteParametros.VRutaTemplateFirmado, cabecera.NOMBRE_ARCHIVO + ".XML"));
+            string carpeta = Cls_GuardarXML_PDF.CarpetaDocumentos(cabecera.NUM_RUC_EMIS, Convert.ToDateTime(cabecera.FEC_EMIS));
+            return Registrar(cabecera, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, xml, cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
+        }
+
+        /// <summary>
+        /// Factura, boleta, nota de credito o de debito: arma, firma, guarda, envia y registra la
+        /// respuesta. False cuando SUNAT no respondio (el documento queda para otro intento).
+        /// </summary>
+        public bool GeneracionXml(FAC_CABECERA cabecera, ICollection<FAC_DET_CABECERA> detalles, ICollection<FAC_CREDITO_CUOTA> creditoCuotas, ICollection<FAC_ANTICIPO> anticipos, FAC_PARAMETROS clienteParametros)
+        {
+            XElement documento = ArmarDocumento(cabecera, detalles, creditoCuotas, anticipos);
+            XmlDocument xml = Firmar(documento, clienteParametros);
+            string carpeta = Guardar(xml, cabecera.NOMBRE_ARCHIVO, cabecera.NUM_RUC_EMIS, Convert.ToDateTime(cabecera.FEC_EMIS), clienteParametros);
+            return Registrar(cabecera, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, Encoding.UTF8.GetBytes(xml.OuterXml), cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
+        }
+
         public bool GeneracionXmlGuiaRemision(FAC_CABECERA_GUIA_REMISION obj_cab, List<FAC_DET_CABECERA_GUIA_REMISION> obj_lista, FAC_PARAMETROS obj_param, string pnumcpe) { throw new NotImplementedException(); }
         public bool GeneracionXmlRET(FAC_CABECERA_RET_BE obj_cab, List<FAC_DET_CABECERA_RET_BE> obj_detalle, ref FAC_PARAMETROS obj_param, ref string pathrd, ref string xmluniquecod, string hdntipoCpe, string pnumcpe) { throw new NotImplementedException(); }
         public bool GeneracionXmlResumenBoletas(FAC_CABECERA obj_cab, ICollection<FAC_DET_RESUMEN> obj_listadet, FAC_PARAMETROS parametros, string pFechaGeneracion, string cliente, string FEC_EMIS) { throw new NotImplementedException(); }
         public bool GeneracionXmlbaja(FAC_CABECERA obj_cab, List<FAC_DET_BAJA> obj_detalle, List<FAC_CABECERA> list_num, FAC_PARAMETROS obj_param, string hdntipoCpe, string fechagen_baja, string cod_cli) { throw new NotImplementedException(); }
+
+        /// <summary>
+        /// Guarda la respuesta en tbl_cpe_cabecera y suma el intento. Sin respuesta, el documento
+        /// sigue pendiente ("01") hasta llegar al limite de intentos (020), y entonces queda en "104".
+        /// </summary>
+        private static bool Registrar(FAC_CABECERA cabecera, FAC_PARAMETROS parametros, (string Estado, string Codigo, string Mensaje) respuesta)
+        {
+            string estadoSunat = respuesta.Estado;
+            if (estadoSunat == null)
+                estadoSunat = Entero(cabecera.FLAG_NUM_INT) + 1 >= Entero(parametros.Vflagnumintentos) ? "104" : "";
+            new ClsCpe_Cabecera_DA().ActualizarRespuestaSunat_DA(cabecera.NUM_CPE, respuesta.Estado == null ? "01" : "02", estadoSunat, respuesta.Codigo, respuesta.Mensaje);
+            ClsLog.Debug(string.Format("Respuesta SUNAT {0}: {1} {2} {3}", cabecera.NOMBRE_ARCHIVO, estadoSunat, respuesta.Codigo, respuesta.Mensaje));
+            return respuesta.Estado != null;
+        }
+
+        private static int Entero(string valor)
+        {
+            int numero;
+            return int.TryParse(valor, out numero) ? numero : 0;
+        }
+
+        /// <summary>Texto de la base (cultura actual o invariante) como decimal; 0 si esta vacio.</summary>
+        private static decimal Num(string valor)
+        {
+            decimal numero;
+            if (decimal.TryParse(valor, NumberStyles.Number, CultureInfo.CurrentCulture, out numero) || decimal.TryParse(valor, NumberStyles.Number, Inv, out numero))
+                return numero;
+            return 0;
+        }
+
+        private static XElement Cbc(string nombre, object valor) { return new XElement(cbc + nombre, valor); }
+        private static XElement Cac(string nombre, params object[] contenido) { return new XElement(cac + nombre, contenido); }
+
+        private static string Moneda(string codigo)
+        {
+            return codigo == "USD" ? "DOLARES AMERICANOS" : codigo == "EUR" ? "EUROS" : "SOLES";
+        }
+
+        /// <summary>Esquema de tributo (categoria, codigo, nombre, tipo) segun la afectacion del IGV.</summary>
+        private static string[] Tributo(string afectacion)
+        {
+            switch (afectacion)
+            {
+                case "10": return new[] { "S", "1000", "IGV", "VAT" };
+                case "20": return new[] { "E", "9997", "EXO", "VAT" };
+                case "30": return new[] { "O", "9998", "INA", "FRE" };
+                case "40": return new[] { "G", "9995", "EXP", "FRE" };
+                default: return new[] { "Z", "9996", "GRA", "FRE" };
+            }
+        }
+
+        /// <summary>Invoice (01, 03), CreditNote (07) o DebitNote (08) con los datos de las entidades.</summary>
+        private static XElement ArmarDocumento(FAC_CABECERA cab, ICollection<FAC_DET_CABECERA> detalles, ICollection<FAC_CREDITO_CUOTA> cuotas, ICollection<FAC_ANTICIPO> anticipos)
+        {
+            string raiz = cab.COD_TIP_CPE == "07" ? "CreditNote" : cab.COD_TIP_CPE == "08" ? "DebitNote" : "Invoice";
+            bool factura = raiz == "Invoice";
+            string cantidad = raiz == "CreditNote" ? "CreditedQuantity" : raiz == "DebitNote" ? "DebitedQuantity" : "InvoicedQuantity";
+            string mnd = cab.COD_MND;
+            XElement M(string nombre, decimal valor) => new XElement(cbc + nombre, new XAttribute("currencyID", mnd), valor.ToString("0.00", Inv));
+            XElement Subtotal(decimal baseImponible, decimal monto, string[] tributo, params object[] extra) =>
+                Cac("TaxSubtotal", M("TaxableAmount", baseImponible), M("TaxAmount", monto),
+                    Cac("TaxCategory", Cbc("ID", tributo[0]), extra, Cac("TaxScheme", Cbc("ID", tributo[1]), Cbc("Name", tributo[2]), Cbc("TaxTypeCode", tributo[3]))));
+            string referencia = cab.TXT_SERIE_REF + "-" + cab.TXT_CORRELATIVO_CPE_REF;
+            decimal igv = Num(cab.MNT_TOT_TRIB_IGV), isc = Num(cab.MNT_TOT_TRIB_ISC), icbper = Num(cab.MNT_TOT_ICBPER);
+            decimal lineas = detalles.Sum(d => Num(d.VAL_VTA_ITEM));
+            XNamespace ns = "urn:oasis:names:specification:ubl:schema:xsd:" + raiz + "-2";
+
+            return new XElement(ns + raiz,
+                new XAttribute(XNamespace.Xmlns + "cac", cac), new XAttribute(XNamespace.Xmlns + "cbc", cbc), new XAttribute(XNamespace.Xmlns + "ext", ext),
+                new XElement(ext + "UBLExtensions", new XElement(ext + "UBLExtension", new XElement(ext + "ExtensionContent"))),
+                Cbc("UBLVersionID", cab.TXT_VERS_UBL), Cbc("CustomizationID", cab.TXT_VERS_ESTRUCT_UBL),
+                Cbc("ID", cab.TXT_SERIE + "-" + cab.TXT_CORRELATIVO), Cbc("IssueDate", cab.FEC_EMIS), Cbc("IssueTime", cab.HORA_EMIS),
+                factura && !string.IsNullOrEmpty(cab.FEC_VENCI) ? Cbc("DueDate", cab.FEC_VENCI) : null,
+                factura ? new XElement(cbc + "InvoiceTypeCode", new XAttribute("listID", cab.COD_OPERACION ?? ""), cab.COD_TIP_CPE) : null,
+                new XElement(cbc + "Note", new XAttribute("languageLocaleID", "1000"), cab.TXT_TOTAL_EN_LETRAS + " " + Moneda(mnd)),
+                Cbc("DocumentCurrencyCode", mnd),
+                factura ? null : Cac("DiscrepancyResponse", Cbc("ReferenceID", referencia), Cbc("ResponseCode", cab.COD_TIP_NC_ND_REF), Cbc("Description", cab.TXT_SUSTENTO)),
+                factura ? null : Cac("BillingReference", Cac("InvoiceDocumentReference", Cbc("ID", referencia), Cbc("DocumentTypeCode", cab.COD_CPE_REF))),
+                anticipos.Select(a => Cac("AdditionalDocumentReference", Cbc("ID", a.TXT_SERIE_ANTICIPO + "-" + a.TXT_CORRELATIVO_ANTICIPO),
+                    Cbc("DocumentTypeCode", a.TXT_COD_CPE_ANTICIPO), Cbc("DocumentStatusCode", a.ALEATORIO))),
+                Cac("Signature", Cbc("ID", "SignatureSP"),
+                    Cac("SignatoryParty", Cac("PartyIdentification", Cbc("ID", cab.NUM_RUC_EMIS)), Cac("PartyName", Cbc("Name", cab.NOM_RZN_SOC_EMIS))),
+                    Cac("DigitalSignatureAttachment", Cac("ExternalReference", Cbc("URI", "#SignatureSP")))),
+                Cac("AccountingSupplierParty", Cac("Party",
+                    Cac("PartyIdentification", new XElement(cbc + "ID", new XAttribute("schemeID", cab.COD_TIP_NIF_EMIS), cab.NUM_RUC_EMIS)),
+                    Cac("PartyName", Cbc("Name", cab.NOM_COMER_EMIS)),
+                    Cac("PartyLegalEntity", Cbc("RegistrationName", cab.NOM_RZN_SOC_EMIS),
+                        Cac("RegistrationAddress", Cbc("ID", cab.COD_UBI_EMIS), Cbc("AddressTypeCode", cab.COD_LOC_EMIS), Cbc("CitySubdivisionName", cab.TXT_URB_EMIS),
+                            Cbc("CityName", cab.TXT_PROV_EMIS), Cbc("CountrySubentity", cab.TXT_DPTO_EMIS), Cbc("District", cab.TXT_DISTR_EMIS),
+                            Cac("AddressLine", Cbc("Line", cab.TXT_DMCL_FISC_EMIS)), Cac("Country", Cbc("IdentificationCode", "PE")))))),
+                Cac("AccountingCustomerParty", Cac("Party",
+                    Cac("PartyIdentification", new XElement(cbc + "ID", new XAttribute("schemeID", cab.COD_TIP_NIF_RECP), cab.NUM_IDEN_RECP)),
+                    Cac("PartyLegalEntity", Cbc("RegistrationName", cab.NOM_RZN_SOC_RECP), Cac("RegistrationAddress", Cac("AddressLine", Cbc("Line", cab.TXT_DMCL_FISC_RECEP)))))),
+                !factura ? null : cab.TIP_PAGO == "2"
+                    ? cuotas.Select(c => Cac("PaymentTerms", Cbc("ID", "FormaPago"), Cbc("PaymentMeansID", "Cuota" + c.NUM_CUOTA.PadLeft(3, '0')), M("Amount", Num(c.MONTO_CUOTA)), Cbc("PaymentDueDate", c.FECHA_CUOTA)))
+                        .Prepend(Cac("PaymentTerms", Cbc("ID", "FormaPago"), Cbc("PaymentMeansID", "Credito"), M("Amount", Num(cab.MONTO_CRDT_TTAL))))
+                    : new[] { Cac("PaymentTerms", Cbc("ID", "FormaPago"), Cbc("PaymentMeansID", "Contado")) },
+                anticipos.Select(a => Cac("PrepaidPayment", Cbc("ID", a.ALEATORIO), M("PaidAmount", Num(a.MONTO_ANTICIPO)))),
+                cab.tieneRetencion ? Cac("AllowanceCharge", Cbc("ChargeIndicator", "false"), Cbc("AllowanceChargeReasonCode", cab.RETENCION_CODIGO),
+                    Cbc("MultiplierFactorNumeric", cab.RETENCION_FACTOR), M("Amount", Num(cab.RETENCION_MONTO)), M("BaseAmount", Num(cab.RETENCION_BASE))) : null,
+                Num(cab.MNT_TOT_DESC_GLOBAL) > 0 ? Cac("AllowanceCharge", Cbc("ChargeIndicator", "false"), Cbc("AllowanceChargeReasonCode", "02"), M("Amount", Num(cab.MNT_TOT_DESC_GLOBAL))) : null,
+                Cac("TaxTotal", M("TaxAmount", igv + isc + icbper),
+                    Subtotal(Num(cab.MNT_TOT_GRAVADAS), igv, Tributo("10")),
+                    Num(cab.MNT_TOT_EXONERADAS) > 0 ? Subtotal(Num(cab.MNT_TOT_EXONERADAS), 0, Tributo("20")) : null,
+                    Num(cab.MNT_TOT_INAFECTAS) > 0 ? Subtotal(Num(cab.MNT_TOT_INAFECTAS), 0, Tributo("30")) : null,
+                    Num(cab.MNT_TOT_GRATUITAS) > 0 ? Subtotal(Num(cab.MNT_TOT_GRATUITAS), 0, Tributo("11")) : null,
+                    isc > 0 ? Subtotal(Num(cab.MNT_TOT_GRAVADAS), isc, new[] { "S", "2000", "ISC", "EXC" }) : null,
+                    icbper > 0 ? Subtotal(0, icbper, new[] { "S", "7152", "ICBPER", "OTH" }) : null),
+                Cac(raiz == "DebitNote" ? "RequestedMonetaryTotal" : "LegalMonetaryTotal", M("LineExtensionAmount", lineas),
+                    M("TaxInclusiveAmount", lineas + igv + isc + icbper), M("AllowanceTotalAmount", Num(cab.MNT_TOT_DESC_GLOBAL)),
+                    M("ChargeTotalAmount", Num(cab.MNT_OTROS_CARGOS)), M("PrepaidAmount", Num(cab.MNT_ANTICIPO)), M("PayableAmount", Num(cab.MNT_TOT))),
+                detalles.Select(d => Cac(factura ? "InvoiceLine" : raiz + "Line", Cbc("ID", d.NUM_LIN_ITEM),
+                    new XElement(cbc + cantidad, new XAttribute("unitCode", d.COD_UNID_ITEM), Num(d.CANT_UNID_ITEM).ToString("0.##########", Inv)),
+                    M("LineExtensionAmount", Num(d.VAL_VTA_ITEM)),
+                    Cac("PricingReference", Cac("AlternativeConditionPrice", M("PriceAmount", Num(d.PRC_VTA_UNIT_ITEM)), Cbc("PriceTypeCode", Tributo(d.COD_TIP_AFECT_IGV_ITEM)[2] == "GRA" ? "02" : "01"))),
+                    Cac("TaxTotal", M("TaxAmount", Num(d.MNT_IGV_ITEM) + Num(d.MNT_IGV_ISC) + Num(d.MNT_ICBPER_ITEM)),
+                        Subtotal(Num(d.VAL_VTA_ITEM), Num(d.MNT_IGV_ITEM), Tributo(d.COD_TIP_AFECT_IGV_ITEM),
+                            Cbc("Percent", d.COD_TIP_AFECT_IGV_ITEM == "10" ? "18" : "0"), Cbc("TaxExemptionReasonCode", d.COD_TIP_AFECT_IGV_ITEM))),
+                    Cac("Item", Cbc("Description", d.TXT_DESC_ITEM), Cac("SellersItemIdentification", Cbc("ID", d.COD_ITEM)),
+                        string.IsNullOrEmpty(d.COD_PROD_SUNAT) ? null : Cac("CommodityClassification", Cbc("ItemClassificationCode", d.COD_PROD_SUNAT))),
+                    Cac("Price", M("PriceAmount", Num(d.VAL_UNIT_ITEM))))));
+        }
+
+        /// <summary>
+        /// Firma (XML Signature envuelta, Id "SignatureSP") dentro de ext:ExtensionContent con el
+        /// certificado del cliente (carpeta 012, archivo 015, clave 014).
+        /// </summary>
+        private static XmlDocument Firmar(XElement documento, FAC_PARAMETROS parametros)
+        {
+            XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
+            xml.LoadXml(documento.ToString(SaveOptions.DisableFormatting));
+            xml.InsertBefore(xml.CreateXmlDeclaration("1.0", "UTF-8", null), xml.DocumentElement);
+            using (X509Certificate2 certificado = X509CertificateLoader.LoadPkcs12FromFile(
+                Path.Combine(parametros.VRutaTemplatePlantillas, parametros.VNombreCertficado), parametros.VPasswordCertificado))
+            {
+                SignedXml firma = new SignedXml(xml) { SigningKey = certificado.GetRSAPrivateKey() };
+                firma.Signature.Id = "SignatureSP";
+                Reference referencia = new Reference("");
+                referencia.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+                firma.AddReference(referencia);
+                firma.KeyInfo = new KeyInfo();
+                firma.KeyInfo.AddClause(new KeyInfoX509Data(certificado));
+                firma.ComputeSignature();
+                xml.GetElementsByTagName("ExtensionContent", ext.NamespaceName)[0].AppendChild(xml.ImportNode(firma.GetXml(), true));
+            }
+            return xml;
+        }
+
+        /// <summary>
+        /// Guarda el XML como NOMBRE.XML en la carpeta de firmados (013) y en el almacen de
+        /// documentos; devuelve la carpeta del almacen.
+        /// </summary>
+        private static string Guardar(XmlDocument xml, string nombre, string ruc, DateTime fecha, FAC_PARAMETROS parametros)
+        {
+            byte[] contenido = Encoding.UTF8.GetBytes(xml.OuterXml);
+            Directory.CreateDirectory(parametros.VRutaTemplateFirmado);
+            File.WriteAllBytes(Path.Combine(parametros.VRutaTemplateFirmado, nombre + ".XML"), contenido);
+            string carpeta = Cls_GuardarXML_PDF.CarpetaDocumentos(ruc, fecha);
+            Directory.CreateDirectory(carpeta);
+            File.WriteAllBytes(Path.Combine(carpeta, nombre + ".XML"), contenido);
+            return carpeta;
+        }
+
+        /// <summary>
+        /// Comprime el XML (NOMBRE.zip con NOMBRE.xml), lo envia con el metodo dado (sendBill) y lee
+        /// el CDR. Estado: "101" aceptado, "104" rechazado, null sin respuesta de SUNAT.
+        /// </summary>
+        private static (string Estado, string Codigo, string Mensaje) EnviarArchivo(string url, string metodo, byte[] xml, string nombre, string carpeta, FAC_PARAMETROS parametros)
+        {
+            XElement respuesta;
+            try
+            {
+                respuesta = LlamarSunat(url, parametros, OperacionArchivo(metodo, nombre, xml));
+            }
+            catch (Exception ex)
+            {
+                return (null, "", ex.Message);
+            }
+            if (respuesta.Name.LocalName == "Fault")
+                return LeerFalla(respuesta);
+            return LeerCdr((string)respuesta.Element("applicationResponse"), nombre, carpeta);
+        }
+
+        private static XElement OperacionArchivo(string metodo, string nombre, byte[] xml)
+        {
+            MemoryStream zip = new MemoryStream();
+            using (ZipArchive archivo = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (Stream entrada = archivo.CreateEntry(nombre + ".xml").Open())
+                entrada.Write(xml, 0, xml.Length);
+            return new XElement(ser + metodo, new XElement("fileName", nombre + ".zip"), new XElement("contentFile", Convert.ToBase64String(zip.ToArray())));
+        }
+
+        /// <summary>
+        /// Llama al servicio SOAP con el usuario y la clave del cliente (004, 005) en WS-Security y
+        /// devuelve el primer elemento del Body (la respuesta o el Fault).
+        /// </summary>
+        private static XElement LlamarSunat(string url, FAC_PARAMETROS parametros, XElement operacion)
+        {
+            XElement sobre = new XElement(soap + "Envelope",
+                new XAttribute(XNamespace.Xmlns + "soapenv", soap), new XAttribute(XNamespace.Xmlns + "ser", ser), new XAttribute(XNamespace.Xmlns + "wsse", wsse),
+                new XElement(soap + "Header", new XElement(wsse + "Security", new XElement(wsse + "UsernameToken",
+                    new XElement(wsse + "Username", parametros.VUsernameWS), new XElement(wsse + "Password", parametros.VPasswordWS)))),
+                new XElement(soap + "Body", operacion));
+            HttpRequestMessage pedido = new HttpRequestMessage(HttpMethod.Post, url)
+            {
+                Content = new StringContent(sobre.ToString(SaveOptions.DisableFormatting), Encoding.UTF8, "text/xml")
+            };
+            pedido.Headers.Add("SOAPAction", "urn:" + operacion.Name.LocalName);
+            using (HttpResponseMessage respuesta = Http.Send(pedido))
+            using (StreamReader lector = new StreamReader(respuesta.Content.ReadAsStream()))
+                return XDocument.Parse(lector.ReadToEnd()).Root.Element(soap + "Body").Elements().First();
+        }
+
+        /// <summary>
+        /// Un Fault con codigo 1000 o mayor rechaza el documento ("104"); uno menor es un error del
+        /// servicio y el documento se reintenta.
+        /// </summary>
+        private static (string Estado, string Codigo, string Mensaje) LeerFalla(XElement falla)
+        {
+            string codigo = new string(((string)falla.Element("faultcode") ?? "").Where(char.IsDigit).ToArray());
+            return (Entero(codigo) >= 1000 ? "104" : null, codigo, (string)falla.Element("faultstring"));
+        }
+
+        /// <summary>
+        /// Guarda el R-NOMBRE.xml del CDR (zip en base64) como NOMBRE-R.XML en la carpeta y lee su
+        /// codigo: 2000 a 3999 rechazado ("104"), cualquier otro aceptado ("101").
+        /// </summary>
+        private static (string Estado, string Codigo, string Mensaje) LeerCdr(string contenido, string nombre, string carpeta)
+        {
+            using (ZipArchive zip = new ZipArchive(new MemoryStream(Convert.FromBase64String(contenido))))
+            {
+                string ruta = Path.Combine(carpeta, nombre + "-R.XML");
+                zip.Entries.First(e => e.Name.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)).ExtractToFile(ruta, true);
+                XElement respuesta = XDocument.Load(ruta).Descendants(cac + "Response").First();
+                string codigo = (string)respuesta.Element(cbc + "ResponseCode");
+                return (Entero(codigo) >= 2000 && Entero(codigo) < 4000 ? "104" : "101", codigo, (string)respuesta.Element(cbc + "Description"));
+            }
+        }
     }
 }
