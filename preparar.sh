@@ -23,7 +23,15 @@ if [ "${1:-}" = "--reiniciar" ] || ! mysql --protocol=socket talletia -e "SELECT
   cat db/schema.sql db/cliente_local.sql | mysql --protocol=socket talletia
 fi
 
-mkdir -p /var/tmp/talletia
+mkdir -p /var/tmp/talletia/certificado
+# Certificado de firma del cliente local (parametros 012, 014, 015): autofirmado, solo si falta.
+if [ ! -f /var/tmp/talletia/certificado/certificado.pfx ]; then
+  tmp=$(mktemp -d)
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=EMPRESA LOCAL S.A.C./serialNumber=20100000001" \
+    -keyout "$tmp/clave.pem" -out "$tmp/cert.pem" 2>/dev/null
+  openssl pkcs12 -export -inkey "$tmp/clave.pem" -in "$tmp/cert.pem" -passout pass:talletia -out /var/tmp/talletia/certificado/certificado.pfx
+  rm -rf "$tmp"
+fi
 if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
   (nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox /var/tmp/talletia/buzon >/var/tmp/talletia/smtp.log 2>&1 &)
 fi

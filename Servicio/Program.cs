@@ -29,6 +29,9 @@ namespace Servicio
             foreach (PropertyInfo propiedad in typeof(FAC_PARAMETROS).GetProperties())
                 _log.Info("  " + propiedad.Name + " = " + propiedad.GetValue(parametros));
 
+            _log.Info("Etapa 3: envio de facturas y notas a SUNAT");
+            _log.Info("Envio de facturas y notas, resultado: " + new Cls_Servicio_Envio_BL().EnvioMasivo(cliente));
+
             return 0;
         }
     }

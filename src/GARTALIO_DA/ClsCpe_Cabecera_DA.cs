@@ -16,29 +16,72 @@ namespace GARTALIO_DA
         {
             DataTable dt = new DataTable();
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET COD_ESTADO_DOC = @doc, COD_ESTADO_SUNAT = @sunat, "
-                + "COD_RPTA_ENVIO_SUNAT = @cod, TXT_RPTA_SUNAT = @msg, FECHA_RECP_SUNAT = IF(@doc = '02', NOW(), FECHA_RECP_SUNAT), "
+                + "COD_RPTA_ENVIO_SUNAT = @cod, TXT_RESP = @msg, FECHA_RECP_SUNAT = IF(@doc = '02', NOW(), FECHA_RECP_SUNAT), "
                 + "FLAG_NUM_INT = IFNULL(FLAG_NUM_INT, 0) + 1 WHERE NUM_CPE = @num",
                 new MySqlParameter("@doc", estadoDoc), new MySqlParameter("@sunat", estadoSunat), new MySqlParameter("@cod", codigo),
                 new MySqlParameter("@msg", mensaje), new MySqlParameter("@num", numCpe));
         }
 
         public bool Actualizar_FechaEnvio_SunatRetencion_DA(string numCpe, string codCli) { throw new NotImplementedException(); }
-        public bool Actualizar_FechaEnvio_Sunat_DA(string numCpe) { throw new NotImplementedException(); }
+        public bool Actualizar_FechaEnvio_Sunat_DA(string numCpe)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET FECHA_ENVIO_SUNAT = NOW() WHERE NUM_CPE = @num", new MySqlParameter("@num", numCpe));
+        }
         public bool Actualizar_FechaEnvio_Sunat_GuiaRemision_DA(string numCpe) { throw new NotImplementedException(); }
-        public bool ObtenerAnticiposDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
-        public bool ObtenerCabeceraDA(ref DataTable dt, string TipoCpe, string pnumcpe) { throw new NotImplementedException(); }
-        public bool ObtenerCabeceraPDF_DA(ref DataTable dt, string pRuc, string pTipodoc, string pSerie, string pCorrelativo, string pCliente) { throw new NotImplementedException(); }
+        public bool ObtenerAnticiposDA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT TXT_SERIE, TXT_CORRELATIVO, COD_AFECTAC_IGV, COD_REL_ATRI, MONTO FROM tbl_cpe_anticipo WHERE NUM_CPE = @num",
+                new MySqlParameter("@num", pnumcpe));
+        }
+        /// <summary>
+        /// Cabecera del portal con los datos UBL del emisor, la suma de los valores de venta de sus
+        /// lineas (SUMATORIA_VAL_VENTA) y MNT_TOT_A_PERCIBIR como MNT_TOT_MAS_PERCEPCION.
+        /// </summary>
+        public bool ObtenerCabeceraDA(ref DataTable dt, string TipoCpe, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT c.*, cl.TXT_RESOLUCION_SUNAT, cl.TXT_VERS_UBL, cl.TXT_VERS_ESTRUCT_UBL, c.MNT_TOT_A_PERCIBIR AS MNT_TOT_MAS_PERCEPCION, "
+                + "(SELECT IFNULL(SUM(d.VAL_VTA_ITEM), 0) FROM tbl_cpe_det_cabecera d WHERE d.NUM_CPE = c.NUM_CPE) AS SUMATORIA_VAL_VENTA "
+                + "FROM tbl_cpe_cabecera c JOIN tbl_cliente cl ON cl.COD_CLIENTE = c.COD_CLIENTE_EMIS WHERE c.NUM_CPE = @num AND c.COD_TIP_CPE = @tipo",
+                new MySqlParameter("@num", pnumcpe), new MySqlParameter("@tipo", TipoCpe));
+        }
+        /// <summary>Cabecera del documento en la BD intermedia, para su PDF.</summary>
+        public bool ObtenerCabeceraPDF_DA(ref DataTable dt, string pRuc, string pTipodoc, string pSerie, string pCorrelativo, string pCliente)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT c.*, cl.TXT_RESOLUCION_SUNAT, cl.TXT_VERS_UBL, cl.TXT_VERS_ESTRUCT_UBL, c.MNT_TOT_A_PERCIBIR AS MNT_TOT_MAS_PERCEPCION "
+                + "FROM tbl_inter_cabecera c JOIN tbl_cliente cl ON cl.COD_CLIENTE = c.COD_CLIENTE_EMIS WHERE c.NUM_RUC_EMIS = @ruc AND c.COD_TIP_CPE = @tipo "
+                + "AND c.TXT_SERIE = @serie AND c.TXT_CORRELATIVO = @corr AND c.COD_CLIENTE_EMIS = @cli AND c.COD_IDEN_CB = ''",
+                new MySqlParameter("@ruc", pRuc), new MySqlParameter("@tipo", pTipodoc), new MySqlParameter("@serie", pSerie),
+                new MySqlParameter("@corr", pCorrelativo), new MySqlParameter("@cli", pCliente));
+        }
         public bool ObtenerCabeceraRETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
         public bool ObtenerCabeceraResumenBolDA(ref DataTable dt, ref DataTable dtParametroNumCpeIntermedia, string pfechaemision, string codCli) { throw new NotImplementedException(); }
         public bool ObtenerCabecera_ComunicacionBajaDA(ref DataTable dt, string TipoCpe, string fechaemis_min, string fechagen_baja, string pcodcli) { throw new NotImplementedException(); }
         public bool ObtenerCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
         public bool ObtenerConteoRegistrosProcesoDA(string p0, ref DataTable dtLotes) { throw new NotImplementedException(); }
-        public bool ObtenerCreditoCuotaDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
-        public bool ObtenerDetCabeceraDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
+        public bool ObtenerCreditoCuotaDA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA FROM tbl_cpe_credito_cuota WHERE NUM_CPE = @num ORDER BY NUM_CUOTA",
+                new MySqlParameter("@num", pnumcpe));
+        }
+        public bool ObtenerDetCabeceraDA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT *, IMPORTE_TOTAL_ITEM AS SUBTOTAL FROM tbl_cpe_det_cabecera WHERE NUM_CPE = @num ORDER BY NUM_LIN_ITEM",
+                new MySqlParameter("@num", pnumcpe));
+        }
         public bool ObtenerDetCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
-        public bool ObtenerDetCabecera_INTERMEDIA_DA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
+        /// <summary>Lineas del documento pnumcpe (clave de la BD intermedia) del cliente.</summary>
+        public bool ObtenerDetCabecera_INTERMEDIA_DA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT *, IMPORTE_TOTAL_ITEM AS SUBTOTAL FROM tbl_inter_detalle WHERE NUM_CPE_INTERMEDIA = @num AND COD_CLIENTE_EMIS = @cli ORDER BY NUM_LIN_ITEM",
+                new MySqlParameter("@num", pnumcpe), new MySqlParameter("@cli", codCli));
+        }
         public bool ObtenerDetCabecera_RETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
         public bool ObtenerIdCabecera(ref DataTable dtNumCpe, string tipCpe, string serie, string correlativo, string cliente) { throw new NotImplementedException(); }
-        public bool ObtenerRetencionDA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
+        public bool ObtenerRetencionDA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT RETENCION_CODIGO, RETENCION_FACTOR, RETENCION_MONTO, RETENCION_BASE FROM tbl_cpe_retencion WHERE NUM_CPE = @num",
+                new MySqlParameter("@num", pnumcpe));
+        }
     }
 }
