@@ -22,7 +22,6 @@ namespace TALLETIA.Tests
         {
             BaseDatos.Reiniciar();
             Certificado.Asegurar();
-            Directory.CreateDirectory(Almacen);
         }
 
         /// <summary>Cabecera del portal pendiente (con dos lineas) del cliente local.</summary>
@@ -39,6 +38,7 @@ INSERT INTO tbl_cpe_det_cabecera (NUM_CPE, NUM_LIN_ITEM, COD_UNID_ITEM, CANT_UNI
 ({numCpe}, 1, 'NIU', 2, 60, '10', 35.4, 10.8, 'Producto A', 'A1', 30, 70.8),
 ({numCpe}, 2, 'NIU', 1, 40, '10', 47.2, 7.2, 'Producto B', 'B1', 40, 47.2);
 INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) VALUES ({numCpe}, 1, 118, DATE_ADD(CURDATE(), INTERVAL 30 DAY));");
+            Directory.CreateDirectory(Almacen);
             foreach (string sufijo in new[] { ".XML", "-R.XML" })
                 File.Delete(Path.Combine(Almacen, $"20100000001-{tipo}-{serie}-00000001{sufijo}"));
         }
