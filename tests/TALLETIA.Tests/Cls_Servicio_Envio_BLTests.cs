@@ -117,16 +117,17 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             new Cls_Servicio_Envio_BL().EnvioMasivo("1");
             string xml = Path.Combine(Almacen, "20100000001-01-F706-00000001.XML");
             byte[] guardado = File.ReadAllBytes(xml);
-            BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = 'http://127.0.0.1:5080/sunat/billService' WHERE COD_PARAMETRO = '001'");
+            BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = 'http://127.0.0.1:5080/sunat/billService' WHERE COD_PARAMETRO = '001';"
+                + "UPDATE tbl_cpe_cabecera SET NOM_RZN_SOC_RECP = 'OTRO NOMBRE' WHERE NUM_CPE = 605");
 
-            CambiarAjuste("usar_el_mismo_xml_envio", "si");
+            string anterior = CambiarAjuste("usar_el_mismo_xml_envio", "si");
             try
             {
                 Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo("1"));
             }
             finally
             {
-                CambiarAjuste("usar_el_mismo_xml_envio", "no");
+                CambiarAjuste("usar_el_mismo_xml_envio", anterior);
             }
 
             Assert.Equal("101", Estado(605)["COD_ESTADO_SUNAT"]);
@@ -135,12 +136,15 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             Assert.True(File.Exists(Path.Combine(Almacen, "20100000001-01-F706-00000001-R.XML")));
         }
 
-        private static void CambiarAjuste(string clave, string valor)
+        /// <summary>Cambia un ajuste en la configuracion de la prueba y devuelve el valor anterior.</summary>
+        private static string CambiarAjuste(string clave, string valor)
         {
             Configuration configuracion = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            string anterior = configuracion.AppSettings.Settings[clave].Value;
             configuracion.AppSettings.Settings[clave].Value = valor;
             configuracion.Save();
             ConfigurationManager.RefreshSection("appSettings");
+            return anterior;
         }
     }
 }
