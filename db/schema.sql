@@ -891,5 +891,14 @@ CREATE TABLE tbl_fact_det_guia_remision (
 
 
 -- Envio a SUNAT: retenciones y procedimientos
+-- Baja de serie F que llego al limite de intentos: queda rechazada y fuera de la comunicacion
+DROP PROCEDURE IF EXISTS SP_ACTUALIZAR_A_RECHAZADO_LAS_CB;
+DELIMITER //
+CREATE PROCEDURE SP_ACTUALIZAR_A_RECHAZADO_LAS_CB(IN pNUM_CPE INT)
+BEGIN
+  UPDATE tbl_cpe_cabecera SET COD_ESTADO_DOC = '02', COD_ESTADO_SUNAT = '104',
+    TXT_RESP = 'Comunicacion de baja no enviada: limite de intentos' WHERE NUM_CPE = pNUM_CPE;
+END //
+DELIMITER ;
 
 SET FOREIGN_KEY_CHECKS = 1;

@@ -1,6 +1,8 @@
 // STAND-IN (ver Program.cs): servicio web SOAP de SUNAT. sendBill recibe el zip de un documento,
 // comprueba su ID, tipo y emisor contra el nombre del archivo y su firma, y responde con un CDR
 // (ApplicationResponse) armado desde ese documento: aceptado (0) o rechazado con su motivo.
+// sendSummary hace las mismas comprobaciones con un resumen diario (RC) o una baja (RA), lo guarda en
+// /var/tmp/talletia/tickets/<ticket>/ y responde con el ticket; getStatus responde el CDR de ese documento.
 using System.IO.Compression;
 using System.Security.Cryptography.Xml;
 using System.Text.RegularExpressions;
@@ -18,7 +20,9 @@ public static class Sunat
     static readonly XNamespace ar = "urn:oasis:names:specification:ubl:schema:xsd:ApplicationResponse-2";
 
     /// <summary>Nombre SUNAT de cada tipo de documento, para la descripcion del CDR.</summary>
-    static readonly Dictionary<string, string> Tipos = new() { ["01"] = "Factura", ["03"] = "Boleta", ["07"] = "Nota de Credito", ["08"] = "Nota de Debito" };
+    static readonly Dictionary<string, string> Tipos = new() { ["01"] = "Factura", ["03"] = "Boleta", ["07"] = "Nota de Credito", ["08"] = "Nota de Debito",
+        ["RC"] = "Resumen diario", ["RA"] = "Comunicacion de baja" };
+    const string Tickets = "/var/tmp/talletia/tickets";
 
     public static void Mapear(WebApplication app)
     {
@@ -40,7 +44,8 @@ public static class Sunat
             switch (operacion.Name.LocalName)
             {
                 case "sendBill": return SendBill(operacion, usuario);
-                // sendSummary (ticket) y getStatus (CDR del ticket) vienen con el resumen diario y la baja.
+                case "sendSummary": return SendSummary(operacion, usuario);
+                case "getStatus": return GetStatus((string)operacion.Element("ticket") ?? "");
                 default: return Falla("0111", "No tiene el perfil para la operacion " + operacion.Name.LocalName);
             }
         });
@@ -48,33 +53,79 @@ public static class Sunat
 
     static IResult SendBill(XElement operacion, string usuario)
     {
+        IResult falla = Recibir(operacion, usuario, false, out string nombre, out XmlDocument xml);
+        if (falla != null)
+            return falla;
+        return Respuesta(new XElement(ser + "sendBillResponse", new XAttribute(XNamespace.Xmlns + "br", ser), new XElement("applicationResponse", Revisar(nombre, xml))));
+    }
+
+    static IResult SendSummary(XElement operacion, string usuario)
+    {
+        IResult falla = Recibir(operacion, usuario, true, out string nombre, out XmlDocument xml);
+        if (falla != null)
+            return falla;
+        string ticket = DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Shared.Next(1000, 9999);
+        Directory.CreateDirectory(Path.Combine(Tickets, ticket));
+        xml.Save(Path.Combine(Tickets, ticket, nombre + ".xml"));
+        return Respuesta(new XElement(ser + "sendSummaryResponse", new XAttribute(XNamespace.Xmlns + "br", ser), new XElement("ticket", ticket)));
+    }
+
+    static IResult GetStatus(string ticket)
+    {
+        string carpeta = Path.Combine(Tickets, Path.GetFileName(ticket));
+        if (ticket == "" || !Directory.Exists(carpeta))
+            return Falla("0127", "El ticket no existe");
+        string archivo = Directory.GetFiles(carpeta).First();
+        XmlDocument xml = new XmlDocument { PreserveWhitespace = true };
+        xml.Load(archivo);
+        string cdr = Revisar(Path.GetFileNameWithoutExtension(archivo), xml, out bool aceptado);
+        return Respuesta(new XElement(ser + "getStatusResponse", new XAttribute(XNamespace.Xmlns + "br", ser),
+            new XElement("status", new XElement("content", cdr), new XElement("statusCode", aceptado ? "0" : "99"))));
+    }
+
+    /// <summary>
+    /// Lee el zip recibido y comprueba nombre, usuario, emisor, tipo e ID (un resumen o una baja solo por
+    /// sendSummary); devuelve el Fault que corresponda o null.
+    /// </summary>
+    static IResult Recibir(XElement operacion, string usuario, bool resumen, out string nombre, out XmlDocument xml)
+    {
         string archivo = (string)operacion.Element("fileName") ?? "";
-        Match nombre = Regex.Match(archivo, @"^(\d{11})-(\d{2})-([A-Z0-9]{4})-(\d{1,8})\.zip$");
-        if (!nombre.Success)
+        nombre = Path.GetFileNameWithoutExtension(archivo);
+        xml = null;
+        Match partes = Regex.Match(archivo, resumen ? @"^(\d{11})-(RC|RA)-(\d{8})-(\d{1,5})\.zip$" : @"^(\d{11})-(\d{2})-([A-Z0-9]{4})-(\d{1,8})\.zip$");
+        if (!partes.Success)
             return Falla("0151", "El nombre del archivo ZIP es incorrecto: " + archivo);
-        string ruc = nombre.Groups[1].Value, tipo = nombre.Groups[2].Value, id = nombre.Groups[3].Value + "-" + nombre.Groups[4].Value;
+        string ruc = partes.Groups[1].Value, tipo = partes.Groups[2].Value;
+        string id = (resumen ? tipo + "-" : "") + partes.Groups[3].Value + "-" + partes.Groups[4].Value;
         if (!usuario.StartsWith(ruc))
             return Falla("0102", "Usuario o contraseña incorrectos");
-        XmlDocument xml = LeerZip((string)operacion.Element("contentFile"), Path.GetFileNameWithoutExtension(archivo) + ".xml");
+        xml = LeerZip((string)operacion.Element("contentFile"), nombre + ".xml");
         if (xml == null)
-            return Falla("0155", "El archivo ZIP esta vacio o no contiene " + Path.GetFileNameWithoutExtension(archivo) + ".xml");
+            return Falla("0155", "El archivo ZIP esta vacio o no contiene " + nombre + ".xml");
         XElement documento = XElement.Parse(xml.OuterXml);
-
         if (Emisor(documento) != ruc)
             return Falla("1034", "Numero de RUC del nombre del archivo no coincide con el consignado en el contenido del archivo XML");
         if (TipoDocumento(documento) != tipo)
             return Falla("1003", "El valor del tipo de documento es invalido o no coincide con el nombre del archivo");
         if ((string)documento.Element(cbc + "ID") != id)
             return Falla("1049", "ID - Serie y numero del archivo no coincide con el consignado en el contenido del XML");
+        return null;
+    }
 
-        string codigo = "0", descripcion = $"La {Tipos.GetValueOrDefault(tipo, "Comprobante")} numero {id}, ha sido aceptada";
+    static string Revisar(string nombre, XmlDocument xml) => Revisar(nombre, xml, out _);
+
+    /// <summary>CDR del documento: aceptado, o rechazado si la firma no verifica o el receptor de una factura no tiene RUC.</summary>
+    static string Revisar(string nombre, XmlDocument xml, out bool aceptado)
+    {
+        XElement documento = XElement.Parse(xml.OuterXml);
+        string tipo = TipoDocumento(documento), id = (string)documento.Element(cbc + "ID");
+        string codigo = "0", descripcion = $"{Tipos.GetValueOrDefault(tipo, "Comprobante")} numero {id}, ha sido aceptado";
         if (!FirmaValida(xml))
             (codigo, descripcion) = ("2335", "El documento electronico ingresado ha sido alterado");
         else if (tipo == "01" && (string)documento.Element(cac + "AccountingCustomerParty")?.Descendants(cbc + "ID").First().Attribute("schemeID") != "6")
             (codigo, descripcion) = ("2800", "El dato ingresado en el tipo de documento de identidad del receptor no esta permitido");
-
-        return Respuesta(new XElement(ser + "sendBillResponse", new XAttribute(XNamespace.Xmlns + "br", ser),
-            new XElement("applicationResponse", Cdr(documento, Path.GetFileNameWithoutExtension(archivo), ruc, codigo, descripcion))));
+        aceptado = codigo == "0";
+        return Cdr(documento, nombre, nombre.Substring(0, 11), codigo, descripcion);
     }
 
     static string Emisor(XElement documento)
@@ -90,6 +141,8 @@ public static class Sunat
             case "Invoice": return (string)documento.Element(cbc + "InvoiceTypeCode");
             case "CreditNote": return "07";
             case "DebitNote": return "08";
+            case "SummaryDocuments": return "RC";
+            case "VoidedDocuments": return "RA";
             default: return null;
         }
     }

@@ -55,8 +55,32 @@ namespace GARTALIO_DA
                 new MySqlParameter("@corr", pCorrelativo), new MySqlParameter("@cli", pCliente));
         }
         public bool ObtenerCabeceraRETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
-        public bool ObtenerCabeceraResumenBolDA(ref DataTable dt, ref DataTable dtParametroNumCpeIntermedia, string pfechaemision, string codCli) { throw new NotImplementedException(); }
-        public bool ObtenerCabecera_ComunicacionBajaDA(ref DataTable dt, string TipoCpe, string fechaemis_min, string fechagen_baja, string pcodcli) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Boletas y notas de serie B del cliente emitidas el dia pfechaemision ("yyyy-MM-dd") que esperan
+        /// el resumen diario; en dtParametroNumCpeIntermedia, el emisor y sus versiones UBL.
+        /// </summary>
+        public bool ObtenerCabeceraResumenBolDA(ref DataTable dt, ref DataTable dtParametroNumCpeIntermedia, string pfechaemision, string codCli)
+        {
+            new ClsConexionMysql().EjecutarConsulta(ref dtParametroNumCpeIntermedia, "SELECT NUM_RUC_EMIS, NOM_RZN_SOC_EMIS, COD_TIP_NIF_EMIS, TXT_RESOLUCION_SUNAT, TXT_VERS_UBL, TXT_VERS_ESTRUCT_UBL "
+                + "FROM tbl_cliente WHERE COD_CLIENTE = @cli", new MySqlParameter("@cli", codCli));
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT *, '' AS NUMCPE_REGISTROBAJA, CONCAT(TXT_SERIE, '-', TXT_CORRELATIVO) AS TXT_SERIECORRELATIVO, "
+                + "CONCAT(IFNULL(TXT_SERIE_REF, ''), '-', IFNULL(TXT_CORRELATIVO_CPE_REF, '')) AS TXT_SERIECORRELATIVOREF, IF(IFNULL(ESTAD_ITEM, '') = '', 'CPE por declarar', '') AS Mensaje, "
+                + "'03' AS COD_TIP_INAFECTO, '02' AS COD_TIP_EXONERADO, '05' AS COD_TIP_GRATUITAS FROM tbl_cpe_cabecera WHERE COD_CLIENTE_EMIS = @cli AND " + Cls_Servicio_Envio_DA.Resumen
+                + "AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT <> '104' AND IFNULL(TICKET_ID_RECEP_SUNAT, '') = '' AND DATE(FEC_EMIS) = @fec ORDER BY NUM_CPE",
+                new MySqlParameter("@cli", codCli), new MySqlParameter("@fec", pfechaemision));
+        }
+        /// <summary>
+        /// Documentos de serie F del cliente, del tipo y de las fechas de emision y de baja dadas, que
+        /// esperan su comunicacion de baja; VALID "104" cuando ya llegaron al limite de intentos (020).
+        /// </summary>
+        public bool ObtenerCabecera_ComunicacionBajaDA(ref DataTable dt, string TipoCpe, string fechaemis_min, string fechagen_baja, string pcodcli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT c.*, cl.TXT_VERS_UBL, cl.TXT_VERS_ESTRUCT_UBL, IF(c.FLAG_NUM_INT >= (SELECT IFNULL(MAX(CAST(TXT_VALOR_PARAMETRO AS SIGNED)), 0) "
+                + "FROM tbl_parametros WHERE COD_CLIENTE = @cli AND COD_PARAMETRO = '020'), '104', '') AS VALID FROM tbl_cpe_cabecera c JOIN tbl_cliente cl ON cl.COD_CLIENTE = c.COD_CLIENTE_EMIS "
+                + "WHERE c.COD_CLIENTE_EMIS = @cli AND c.COD_TIP_CPE = @tipo AND c.TXT_SERIE LIKE 'F%' AND " + Cls_Servicio_Envio_DA.BajaPedida
+                + "AND c.COD_ESTADO_SUNAT = '101' AND IFNULL(c.TICKET_ID_RECEP_SUNAT, '') = '' AND DATE(c.FEC_EMIS) = @emis AND DATE(c.FEC_GENER_BAJA) = @baja ORDER BY c.NUM_CPE",
+                new MySqlParameter("@cli", pcodcli), new MySqlParameter("@tipo", TipoCpe), new MySqlParameter("@emis", fechaemis_min), new MySqlParameter("@baja", fechagen_baja));
+        }
         public bool ObtenerCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
         public bool ObtenerConteoRegistrosProcesoDA(string p0, ref DataTable dtLotes) { throw new NotImplementedException(); }
         public bool ObtenerCreditoCuotaDA(ref DataTable dt, string pnumcpe)
@@ -77,7 +101,11 @@ namespace GARTALIO_DA
                 new MySqlParameter("@num", pnumcpe), new MySqlParameter("@cli", codCli));
         }
         public bool ObtenerDetCabecera_RETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
-        public bool ObtenerIdCabecera(ref DataTable dtNumCpe, string tipCpe, string serie, string correlativo, string cliente) { throw new NotImplementedException(); }
+        public bool ObtenerIdCabecera(ref DataTable dtNumCpe, string tipCpe, string serie, string correlativo, string cliente)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dtNumCpe, "SELECT NUM_CPE FROM tbl_cpe_cabecera WHERE COD_TIP_CPE = @tipo AND TXT_SERIE = @serie AND TXT_CORRELATIVO = @corr AND COD_CLIENTE_EMIS = @cli",
+                new MySqlParameter("@tipo", tipCpe), new MySqlParameter("@serie", serie), new MySqlParameter("@corr", correlativo), new MySqlParameter("@cli", cliente));
+        }
         public bool ObtenerRetencionDA(ref DataTable dt, string pnumcpe)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT RETENCION_CODIGO, RETENCION_FACTOR, RETENCION_MONTO, RETENCION_BASE FROM tbl_cpe_retencion WHERE NUM_CPE = @num",

@@ -2,6 +2,7 @@ using GARTALIO_BE;
 using GARTALIO_DA;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -25,6 +26,7 @@ namespace GARTALIO_UTIL
         private static readonly XNamespace cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";
         private static readonly XNamespace cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
         private static readonly XNamespace ext = "urn:oasis:names:specification:ubl:schema:xsd:CommonExtensionComponents-2";
+        private static readonly XNamespace sac = "urn:sunat:names:specification:ubl:peru:schema:xsd:SunatAggregateComponents-1";
         private static readonly XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private static readonly XNamespace ser = "http://service.sunat.gob.pe";
         private static readonly XNamespace wsse = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd";
@@ -55,8 +57,142 @@ namespace GARTALIO_UTIL
 
         public bool GeneracionXmlGuiaRemision(FAC_CABECERA_GUIA_REMISION obj_cab, List<FAC_DET_CABECERA_GUIA_REMISION> obj_lista, FAC_PARAMETROS obj_param, string pnumcpe) { throw new NotImplementedException(); }
         public bool GeneracionXmlRET(FAC_CABECERA_RET_BE obj_cab, List<FAC_DET_CABECERA_RET_BE> obj_detalle, ref FAC_PARAMETROS obj_param, ref string pathrd, ref string xmluniquecod, string hdntipoCpe, string pnumcpe) { throw new NotImplementedException(); }
-        public bool GeneracionXmlResumenBoletas(FAC_CABECERA obj_cab, ICollection<FAC_DET_RESUMEN> obj_listadet, FAC_PARAMETROS parametros, string pFechaGeneracion, string cliente, string FEC_EMIS) { throw new NotImplementedException(); }
-        public bool GeneracionXmlbaja(FAC_CABECERA obj_cab, List<FAC_DET_BAJA> obj_detalle, List<FAC_CABECERA> list_num, FAC_PARAMETROS obj_param, string hdntipoCpe, string fechagen_baja, string cod_cli) { throw new NotImplementedException(); }
+
+        /// <summary>
+        /// Resumen diario (SummaryDocuments RC-fecha de generacion-numero) de las boletas y notas de serie
+        /// B emitidas el dia FEC_EMIS: arma, firma, guarda, envia con sendSummary y deja el ticket en sus
+        /// filas. False cuando no hubo ticket. Sin lineas no hace nada.
+        /// </summary>
+        public bool GeneracionXmlResumenBoletas(FAC_CABECERA obj_cab, ICollection<FAC_DET_RESUMEN> obj_listadet, FAC_PARAMETROS parametros, string pFechaGeneracion, string cliente, string FEC_EMIS)
+        {
+            if (obj_listadet.Count == 0)
+                return true;
+            XElement M(string nombre, decimal valor) => new XElement(cbc + nombre, new XAttribute("currencyID", "PEN"), valor.ToString("0.00", Inv));
+            XElement Pago(decimal monto, string codigo) => monto > 0 ? new XElement(sac + "BillingPayment", M("PaidAmount", monto), Cbc("InstructionID", codigo)) : null;
+            XElement Impuesto(decimal monto, string id, string nombre, string tipo) =>
+                Cac("TaxTotal", M("TaxAmount", monto), Cac("TaxSubtotal", M("TaxAmount", monto), Cac("TaxCategory", Cac("TaxScheme", Cbc("ID", id), Cbc("Name", nombre), Cbc("TaxTypeCode", tipo)))));
+            string id = Identificador("RC", pFechaGeneracion, cliente);
+            XElement documento = Raiz("urn:sunat:names:specification:ubl:peru:schema:xsd:SummaryDocuments-1", "SummaryDocuments",
+                Cbc("UBLVersionID", "2.0"), Cbc("CustomizationID", "1.1"), Cbc("ID", id), Cbc("ReferenceDate", FEC_EMIS), Cbc("IssueDate", pFechaGeneracion),
+                Firma(obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS), Parte("AccountingSupplierParty", obj_cab.COD_TIP_NIF_EMIS, obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS),
+                obj_listadet.Select(d => new XElement(sac + "SummaryDocumentsLine", Cbc("LineID", d.NUM_LINEA), Cbc("DocumentTypeCode", d.COD_TIP_CPE), Cbc("ID", d.TXT_SERIE_CORRELATIVO_BOL),
+                    Cac("AccountingCustomerParty", Cbc("CustomerAssignedAccountID", d.NUM_IDEN_RECP), Cbc("AdditionalAccountID", d.COD_TIP_NIF_RECP)),
+                    d.COD_TIP_CPE == "03" ? null : Cac("BillingReference", Cac("InvoiceDocumentReference", Cbc("ID", d.TXT_SERIECORRELATIVOREF), Cbc("DocumentTypeCode", d.COD_CPE_REF))),
+                    Cac("Status", Cbc("ConditionCode", d.ESTAD_ITEM)), new XElement(sac + "TotalAmount", new XAttribute("currencyID", d.COD_MND), d.MNT_TOT_RESUM_BOL.ToString("0.00", Inv)),
+                    Pago(d.MNT_TOT_GRAVADAS_RESUM_BOL, "01"), Pago(d.MNT_TOT_EXONERADO_RESUM_BOL, d.COD_TIP_EXONERADO), Pago(d.MNT_TOT_INAFECTO_RESUM_BOL, d.COD_TIP_INAFECTO),
+                    Pago(d.MNT_TOT_GRATUITAS_RESUM_BOL, d.COD_TIP_GRATUITAS),
+                    d.MNT_TOT_DESCUENTO_RESUM_BOL > 0 ? Cac("AllowanceCharge", Cbc("ChargeIndicator", "false"), M("Amount", d.MNT_TOT_DESCUENTO_RESUM_BOL)) : null,
+                    Impuesto(d.MNT_TOT_TRIB_IGV_RESUM_BOL, "1000", "IGV", "VAT"), d.MNT_TOT_TRIB_ISC_RESUM_BOL > 0 ? Impuesto(d.MNT_TOT_TRIB_ISC_RESUM_BOL, "2000", "ISC", "EXC") : null,
+                    d.MNT_TOT_ICBPER_RESUM_BOL > 0 ? Impuesto(d.MNT_TOT_ICBPER_RESUM_BOL, "7152", "ICBPER", "OTH") : null)));
+            return EnviarResumen(documento, obj_cab.NUM_RUC_EMIS, id, pFechaGeneracion, parametros, string.Join(",", obj_listadet.Select(d => d.NUM_CPE)));
+        }
+
+        /// <summary>
+        /// Comunicacion de baja (VoidedDocuments RA-fecha de baja-numero) de los documentos de list_num
+        /// (los que quedaron tras quitar los rechazados): arma, firma, guarda, envia con sendSummary y deja
+        /// el ticket en sus filas. False cuando no hubo ticket. Sin documentos no hace nada.
+        /// </summary>
+        public bool GeneracionXmlbaja(FAC_CABECERA obj_cab, List<FAC_DET_BAJA> obj_detalle, List<FAC_CABECERA> list_num, FAC_PARAMETROS obj_param, string hdntipoCpe, string fechagen_baja, string cod_cli)
+        {
+            if (list_num.Count == 0)
+                return true;
+            string id = Identificador("RA", fechagen_baja, cod_cli);
+            XElement documento = Raiz("urn:sunat:names:specification:ubl:peru:schema:xsd:VoidedDocuments-1", "VoidedDocuments",
+                Cbc("UBLVersionID", "2.0"), Cbc("CustomizationID", "1.0"), Cbc("ID", id), Cbc("ReferenceDate", list_num[0].FEC_EMIS), Cbc("IssueDate", fechagen_baja),
+                Firma(obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS), Parte("AccountingSupplierParty", obj_cab.COD_TIP_NIF_EMIS, obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS),
+                list_num.Select((c, i) => new XElement(sac + "VoidedDocumentsLine", Cbc("LineID", i + 1), Cbc("DocumentTypeCode", c.COD_TIP_CPE),
+                    new XElement(sac + "DocumentSerialID", c.TXT_SERIE), new XElement(sac + "DocumentNumberID", c.TXT_CORRELATIVO),
+                    new XElement(sac + "VoidReasonDescription", string.IsNullOrEmpty(c.TXT_DESCR_MOTIVO_BAJA) ? obj_cab.TXT_DESCR_MOTIVO_BAJA : c.TXT_DESCR_MOTIVO_BAJA))));
+            return EnviarResumen(documento, obj_cab.NUM_RUC_EMIS, id, fechagen_baja, obj_param, string.Join(",", list_num.Select(c => c.NUM_CPE)));
+        }
+
+        /// <summary>
+        /// getStatus de un ticket de resumen o de baja: guarda el R-NOMBRE.xml del CDR como NOMBRE-R.XML
+        /// junto al documento enviado (NOMBRE = RUC-RC|RA-aaaammdd-n, tomado del CDR) y da su estado; null
+        /// mientras SUNAT no tenga la respuesta.
+        /// </summary>
+        internal static (string Estado, string Codigo, string Mensaje) ConsultarTicket(FAC_PARAMETROS parametros, string ticket)
+        {
+            XElement respuesta;
+            try
+            {
+                respuesta = LlamarSunat(parametros.VServiceWS, parametros, new XElement(ser + "getStatus", new XElement("ticket", ticket)));
+            }
+            catch (Exception ex)
+            {
+                return (null, "", ex.Message);
+            }
+            if (respuesta.Name.LocalName == "Fault")
+                return LeerFalla(respuesta);
+            string contenido = (string)respuesta.Descendants("content").FirstOrDefault();
+            if (string.IsNullOrEmpty(contenido))
+                return (null, (string)respuesta.Descendants("statusCode").FirstOrDefault(), "Ticket en proceso");
+            string nombre;
+            using (ZipArchive zip = new ZipArchive(new MemoryStream(Convert.FromBase64String(contenido))))
+                nombre = Path.GetFileNameWithoutExtension(zip.Entries.First().Name).Substring(2);
+            string[] partes = nombre.Split('-');
+            return LeerCdr(contenido, nombre, Cls_GuardarXML_PDF.CarpetaDocumentos(partes[0], DateTime.ParseExact(partes[2], "yyyyMMdd", Inv)));
+        }
+
+        /// <summary>RC-aaaammdd-n o RA-aaaammdd-n: n sigue al ultimo del cliente en ese dia.</summary>
+        private static string Identificador(string tipo, string fecha, string cliente)
+        {
+            string prefijo = tipo + "-" + fecha.Replace("-", "") + "-";
+            DataTable dt = new DataTable();
+            new Cls_Servicio_Envio_DA().SiguienteNumeroResumen_DA(ref dt, cliente, prefijo);
+            return prefijo + Convert.ToInt32(dt.Rows[0]["NUMERO"]);
+        }
+
+        /// <summary>
+        /// Firma, guarda y envia con sendSummary un resumen o una baja. Con ticket, lo deja en las filas de
+        /// la lista; rechazado (Fault 1000 o mas), las deja en "104"; en todo caso suma un intento.
+        /// </summary>
+        private static bool EnviarResumen(XElement documento, string ruc, string id, string fecha, FAC_PARAMETROS parametros, string lista)
+        {
+            string nombre = ruc + "-" + id;
+            XmlDocument xml = Firmar(documento, parametros);
+            Guardar(xml, nombre, ruc, DateTime.ParseExact(fecha, "yyyy-MM-dd", Inv), parametros);
+            XElement respuesta = null;
+            try
+            {
+                respuesta = LlamarSunat(parametros.VServiceWS, parametros, OperacionArchivo(parametros.VServiceMethodSummary, nombre, Encoding.UTF8.GetBytes(xml.OuterXml)));
+            }
+            catch (Exception ex)
+            {
+                ClsLog.Debug("Sin respuesta de SUNAT para " + nombre + ": " + ex.Message);
+            }
+            bool falla = respuesta?.Name.LocalName == "Fault";
+            string ticket = respuesta == null || falla ? null : (string)respuesta.Element("ticket");
+            Cls_Servicio_Envio_DA datos = new Cls_Servicio_Envio_DA();
+            datos.ActualizarEnvioResumen_DA(lista, ticket, ticket == null ? null : id);
+            if (falla)
+            {
+                (string Estado, string Codigo, string Mensaje) rechazo = LeerFalla(respuesta);
+                if (rechazo.Estado != null)
+                    datos.ActualizarRespuestaLista_DA(lista, null, null, null, "02", rechazo.Estado, rechazo.Codigo, rechazo.Mensaje);
+                ClsLog.Debug(string.Format("Respuesta SUNAT {0}: {1} {2}", nombre, rechazo.Codigo, rechazo.Mensaje));
+            }
+            return ticket != null;
+        }
+
+        private static XElement Raiz(string espacio, string raiz, params object[] contenido)
+        {
+            XNamespace ns = espacio;
+            return new XElement(ns + raiz, new XAttribute(XNamespace.Xmlns + "cac", cac), new XAttribute(XNamespace.Xmlns + "cbc", cbc), new XAttribute(XNamespace.Xmlns + "ext", ext),
+                new XAttribute(XNamespace.Xmlns + "sac", sac), new XElement(ext + "UBLExtensions", new XElement(ext + "UBLExtension", new XElement(ext + "ExtensionContent"))), contenido);
+        }
+
+        private static XElement Firma(string ruc, string razonSocial)
+        {
+            return Cac("Signature", Cbc("ID", "SignatureSP"), Cac("SignatoryParty", Cac("PartyIdentification", Cbc("ID", ruc)), Cac("PartyName", Cbc("Name", razonSocial))),
+                Cac("DigitalSignatureAttachment", Cac("ExternalReference", Cbc("URI", "#SignatureSP"))));
+        }
+
+        private static XElement Parte(string elemento, string tipoNif, string numero, string razonSocial, params object[] contenido)
+        {
+            return Cac(elemento, Cac("Party", Cac("PartyIdentification", new XElement(cbc + "ID", new XAttribute("schemeID", tipoNif ?? ""), numero)), contenido,
+                Cac("PartyLegalEntity", Cbc("RegistrationName", razonSocial))));
+        }
 
         /// <summary>
         /// Guarda la respuesta en tbl_cpe_cabecera y suma el intento. Sin respuesta, el documento

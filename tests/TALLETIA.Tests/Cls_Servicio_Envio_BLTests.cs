@@ -18,10 +18,15 @@ namespace TALLETIA.Tests
         private static readonly string Almacen = Path.Combine("/var/tmp/talletia/documentos/20100000001", DateTime.Today.Year.ToString(),
             DateTime.Today.Month.ToString(), DateTime.Today.Day.ToString());
 
+        private static readonly string Dia = DateTime.Today.ToString("yyyyMMdd");
+
         public Cls_Servicio_Envio_BLTests()
         {
             BaseDatos.Reiniciar();
             Certificado.Asegurar();
+            Directory.CreateDirectory(Almacen);
+            foreach (string archivo in Directory.GetFiles(Almacen, $"20100000001-R?-{Dia}-*"))
+                File.Delete(archivo);
         }
 
         /// <summary>Cabecera del portal pendiente (con dos lineas) del cliente local.</summary>
@@ -134,6 +139,110 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             Assert.Equal(2, Estado(605)["FLAG_NUM_INT"]);
             Assert.Equal(guardado, File.ReadAllBytes(xml));
             Assert.True(File.Exists(Path.Combine(Almacen, "20100000001-01-F706-00000001-R.XML")));
+        }
+
+        private static DataRow Envio(int numCpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta($"SELECT COD_ESTADO_DOC, COD_ESTADO_SUNAT, COD_RPTA_ENVIO_SUNAT, TXT_RESP, FLAG_NUM_INT, FLAG_CORREO, IFNULL(TICKET_ID_RECEP_SUNAT, '') AS TICKET, "
+                + $"TXT_CORRELATIVO_RESUMEN, TXT_CORRELATIVO_BAJA FROM tbl_cpe_cabecera WHERE NUM_CPE = {numCpe}").Rows[0];
+        }
+
+        /// <summary>Factura de serie F aceptada con la baja pedida hoy, tras intentos envios.</summary>
+        private static void FacturaConBaja(int numCpe, string serie, int intentos)
+        {
+            Documento(numCpe, "01", serie);
+            BaseDatos.Ejecutar($"UPDATE tbl_cpe_cabecera SET COD_ESTADO_DOC = '02', COD_ESTADO_SUNAT = '101', FLAG_NUM_INT = {intentos}, FLAG_CORREO = '1', "
+                + $"COD_IDEN_CB = 'CB', FEC_GENER_BAJA = NOW(), TXT_DESCR_MOTIVO_BAJA = 'Error en el receptor' WHERE NUM_CPE = {numCpe}");
+        }
+
+        private static XDocument Guardado(string nombre)
+        {
+            return XDocument.Load(Path.Combine(Almacen, $"20100000001-{nombre}.XML"));
+        }
+
+        [Fact]
+        public void EnvioMasivo_Resumen_BoletaYNotaDelDia_UnResumenConTicketQueLuegoLasAcepta()
+        {
+            Documento(701, "03", "B007", tipoNifRecp: "1");
+            Documento(702, "07", "BN07", tipoNifRecp: "1", referencia: "'B007', '00000001', '03', '01'");
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Resumen_Sunat_BL("1"));
+
+            string ticket = Envio(701)["TICKET"].ToString();
+            Assert.NotEqual("", ticket);
+            foreach (int numCpe in new[] { 701, 702 })
+            {
+                Assert.Equal(ticket, Envio(numCpe)["TICKET"]);
+                Assert.Equal($"RC-{Dia}-1", Envio(numCpe)["TXT_CORRELATIVO_RESUMEN"]);
+                Assert.Equal("01", Envio(numCpe)["COD_ESTADO_DOC"]);
+                Assert.Equal(1, Envio(numCpe)["FLAG_NUM_INT"]);
+            }
+            XDocument resumen = Guardado($"RC-{Dia}-1");
+            Assert.Equal(new[] { "B007-00000001", "BN07-00000001" }, resumen.Root.Elements().Where(e => e.Name.LocalName == "SummaryDocumentsLine")
+                .Select(e => e.Elements().First(h => h.Name.LocalName == "ID").Value));
+
+            Assert.True(Cls_Servicio_Envio_BL.ConsultarTicket_Servicio_BL("1"));
+
+            foreach (int numCpe in new[] { 701, 702 })
+            {
+                Assert.Equal("02", Envio(numCpe)["COD_ESTADO_DOC"]);
+                Assert.Equal("101", Envio(numCpe)["COD_ESTADO_SUNAT"]);
+                Assert.Equal("0", Envio(numCpe)["COD_RPTA_ENVIO_SUNAT"]);
+            }
+            Assert.True(File.Exists(Path.Combine(Almacen, $"20100000001-RC-{Dia}-1-R.XML")));
+        }
+
+        [Fact]
+        public void EnvioMasivo_Resumen_PrimerDocumentoEnElLimite_QuedaEn104SinEnviarse()
+        {
+            Documento(703, "03", "B907", tipoNifRecp: "1");
+            BaseDatos.Ejecutar("UPDATE tbl_cpe_cabecera SET FLAG_NUM_INT = 3 WHERE NUM_CPE = 703");
+
+            Assert.False(new Cls_Servicio_Envio_BL().EnvioMasivo_Resumen_Sunat_BL("1"));
+
+            Assert.Equal("01", Envio(703)["COD_ESTADO_DOC"]);
+            Assert.Equal("104", Envio(703)["COD_ESTADO_SUNAT"]);
+            Assert.Equal("", Envio(703)["TICKET"]);
+            Assert.Equal(3, Envio(703)["FLAG_NUM_INT"]);
+            Assert.Empty(Directory.GetFiles(Almacen, $"20100000001-RC-{Dia}-*"));
+        }
+
+        [Fact]
+        public void EnvioMasivo_Comunicacion_Baja_FacturaAnulada_ComunicacionConTicketQueLuegoLaDaDeBaja()
+        {
+            FacturaConBaja(711, "F017", 1);
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Comunicacion_Baja_Sunat_BL("1"));
+
+            Assert.NotEqual("", Envio(711)["TICKET"]);
+            Assert.Equal($"RA-{Dia}-1", Envio(711)["TXT_CORRELATIVO_BAJA"]);
+            Assert.Equal("101", Envio(711)["COD_ESTADO_SUNAT"]);
+            Assert.Contains(Guardado($"RA-{Dia}-1").Descendants(), e => e.Name.LocalName == "VoidReasonDescription" && e.Value == "Error en el receptor");
+
+            Assert.True(Cls_Servicio_Envio_BL.ConsultarTicket_Servicio_Baja_BL("1"));
+
+            DataRow fila = Envio(711);
+            Assert.Equal("02", fila["COD_ESTADO_DOC"]);
+            Assert.Equal("105", fila["COD_ESTADO_SUNAT"]);
+            Assert.Equal("0", fila["COD_RPTA_ENVIO_SUNAT"]);
+            Assert.Equal("0", fila["FLAG_CORREO"]);
+            Assert.True(File.Exists(Path.Combine(Almacen, $"20100000001-RA-{Dia}-1-R.XML")));
+        }
+
+        [Fact]
+        public void EnvioMasivo_Comunicacion_Baja_DocumentoEnElLimite_RechazadoYFueraDeLaComunicacion()
+        {
+            FacturaConBaja(721, "F027", 3);
+            FacturaConBaja(722, "F028", 1);
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Comunicacion_Baja_Sunat_BL("1"));
+
+            DataRow rechazada = Envio(721);
+            Assert.Equal("104", rechazada["COD_ESTADO_SUNAT"]);
+            Assert.Contains("limite de intentos", rechazada["TXT_RESP"].ToString());
+            Assert.Equal("", rechazada["TICKET"]);
+            Assert.NotEqual("", Envio(722)["TICKET"]);
+            Assert.Equal(new[] { "F028" }, Guardado($"RA-{Dia}-1").Descendants().Where(e => e.Name.LocalName == "DocumentSerialID").Select(e => e.Value));
         }
 
         /// <summary>Cambia un ajuste en la configuracion de la prueba y devuelve el valor anterior.</summary>
