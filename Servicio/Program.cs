@@ -35,6 +35,8 @@ namespace Servicio
             _log.Info("Etapa 3: envio a SUNAT");
             Cls_Servicio_Envio_BL envio = new Cls_Servicio_Envio_BL();
             _log.Info("Envio de facturas y notas, resultado: " + envio.EnvioMasivo(cliente));
+            _log.Info("Envio de guias de remision, resultado: " + envio.EnvioMasivoGuiaRemision_Sunat_BL(cliente));
+            _log.Info("Envio de retenciones, resultado: " + envio.EnvioMasivo_Ret_Sunat_BL(cliente));
             _log.Info("Resumen diario, resultado: " + envio.EnvioMasivo_Resumen_Sunat_BL(cliente));
             _log.Info("Comunicacion de baja, resultado: " + envio.EnvioMasivo_Comunicacion_Baja_Sunat_BL(cliente));
             _log.Info("Tickets de resumen diario, resultado: " + Cls_Servicio_Envio_BL.ConsultarTicket_Servicio_BL(cliente));

@@ -1,4 +1,4 @@
-// STAND-IN (ver Program.cs): servicio web SOAP de SUNAT. sendBill recibe el zip de un documento,
+// STAND-IN (ver Program.cs): servicio web SOAP de SUNAT. sendBill recibe el zip de un documento (comprobante, nota, retencion o guia),
 // comprueba su ID, tipo y emisor contra el nombre del archivo y su firma, y responde con un CDR
 // (ApplicationResponse) armado desde ese documento: aceptado (0) o rechazado con su motivo.
 // sendSummary hace las mismas comprobaciones con un resumen diario (RC) o una baja (RA), lo guarda en
@@ -21,7 +21,7 @@ public static class Sunat
 
     /// <summary>Nombre SUNAT de cada tipo de documento, para la descripcion del CDR.</summary>
     static readonly Dictionary<string, string> Tipos = new() { ["01"] = "Factura", ["03"] = "Boleta", ["07"] = "Nota de Credito", ["08"] = "Nota de Debito",
-        ["RC"] = "Resumen diario", ["RA"] = "Comunicacion de baja" };
+        ["20"] = "Comprobante de retencion", ["09"] = "Guia de remision", ["RC"] = "Resumen diario", ["RA"] = "Comunicacion de baja" };
     const string Tickets = "/var/tmp/talletia/tickets";
 
     public static void Mapear(WebApplication app)
@@ -141,6 +141,8 @@ public static class Sunat
             case "Invoice": return (string)documento.Element(cbc + "InvoiceTypeCode");
             case "CreditNote": return "07";
             case "DebitNote": return "08";
+            case "Retention": return "20";
+            case "DespatchAdvice": return (string)documento.Element(cbc + "DespatchAdviceTypeCode");
             case "SummaryDocuments": return "RC";
             case "VoidedDocuments": return "RA";
             default: return null;

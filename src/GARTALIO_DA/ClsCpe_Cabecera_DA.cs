@@ -12,23 +12,32 @@ namespace GARTALIO_DA
         /// Respuesta de SUNAT de un documento de tbl_cpe_cabecera: estados, codigo y texto, fecha de
         /// recepcion (solo con respuesta) y un intento mas.
         /// </summary>
-        public bool ActualizarRespuestaSunat_DA(string numCpe, string estadoDoc, string estadoSunat, string codigo, string mensaje)
+        public bool ActualizarRespuestaSunat_DA(string numCpe, string estadoDoc, string estadoSunat, string codigo, string mensaje, string tabla = "tbl_cpe_cabecera")
         {
             DataTable dt = new DataTable();
-            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET COD_ESTADO_DOC = @doc, COD_ESTADO_SUNAT = @sunat, "
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE " + tabla + " SET COD_ESTADO_DOC = @doc, COD_ESTADO_SUNAT = @sunat, "
                 + "COD_RPTA_ENVIO_SUNAT = @cod, TXT_RESP = @msg, FECHA_RECP_SUNAT = IF(@doc = '02', NOW(), FECHA_RECP_SUNAT), "
                 + "FLAG_NUM_INT = IFNULL(FLAG_NUM_INT, 0) + 1 WHERE NUM_CPE = @num",
                 new MySqlParameter("@doc", estadoDoc), new MySqlParameter("@sunat", estadoSunat), new MySqlParameter("@cod", codigo),
                 new MySqlParameter("@msg", mensaje), new MySqlParameter("@num", numCpe));
         }
 
-        public bool Actualizar_FechaEnvio_SunatRetencion_DA(string numCpe, string codCli) { throw new NotImplementedException(); }
+        public bool Actualizar_FechaEnvio_SunatRetencion_DA(string numCpe, string codCli)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera_ret SET FECHA_ENVIO_SUNAT = NOW() WHERE NUM_CPE = @num AND COD_CLIENTE_EMIS = @cli",
+                new MySqlParameter("@num", numCpe), new MySqlParameter("@cli", codCli));
+        }
         public bool Actualizar_FechaEnvio_Sunat_DA(string numCpe)
         {
             DataTable dt = new DataTable();
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera SET FECHA_ENVIO_SUNAT = NOW() WHERE NUM_CPE = @num", new MySqlParameter("@num", numCpe));
         }
-        public bool Actualizar_FechaEnvio_Sunat_GuiaRemision_DA(string numCpe) { throw new NotImplementedException(); }
+        public bool Actualizar_FechaEnvio_Sunat_GuiaRemision_DA(string numCpe)
+        {
+            DataTable dt = new DataTable();
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "UPDATE tbl_cpe_cabecera_guia_remision SET FECHA_ENVIO_SUNAT = NOW() WHERE NUM_CPE = @num", new MySqlParameter("@num", numCpe));
+        }
         public bool ObtenerAnticiposDA(ref DataTable dt, string pnumcpe)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT TXT_SERIE, TXT_CORRELATIVO, COD_AFECTAC_IGV, COD_REL_ATRI, MONTO FROM tbl_cpe_anticipo WHERE NUM_CPE = @num",
@@ -54,7 +63,14 @@ namespace GARTALIO_DA
                 new MySqlParameter("@ruc", pRuc), new MySqlParameter("@tipo", pTipodoc), new MySqlParameter("@serie", pSerie),
                 new MySqlParameter("@corr", pCorrelativo), new MySqlParameter("@cli", pCliente));
         }
-        public bool ObtenerCabeceraRETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
+        /// <summary>Comprobante de retencion del cliente con los datos de su emisor (agente de retencion).</summary>
+        public bool ObtenerCabeceraRETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT r.*, cl.NUM_RUC_EMIS, cl.NOM_RZN_SOC_EMIS, cl.COD_TIP_NIF_EMIS, cl.COD_UBI_EMIS, cl.TXT_DMCL_FISC_EMIS, cl.TXT_PROV_EMIS, "
+                + "cl.TXT_DPTO_EMIS, cl.TXT_DISTR_EMIS, cl.TXT_URB_EMIS, 'PE' AS TXT_COD_PAIS_EMIS, cl.TXT_VERS_UBL, cl.TXT_VERS_ESTRUCT_UBL FROM tbl_cpe_cabecera_ret r "
+                + "JOIN tbl_cliente cl ON cl.COD_CLIENTE = r.COD_CLIENTE_EMIS WHERE r.NUM_CPE = @num AND r.COD_TIP_CPE = @tipo AND r.COD_CLIENTE_EMIS = @cli",
+                new MySqlParameter("@num", pnumcpe), new MySqlParameter("@tipo", TipoCpe), new MySqlParameter("@cli", codCli));
+        }
         /// <summary>
         /// Boletas y notas de serie B del cliente emitidas el dia pfechaemision ("yyyy-MM-dd") que esperan
         /// el resumen diario; en dtParametroNumCpeIntermedia, el emisor y sus versiones UBL.
@@ -81,7 +97,10 @@ namespace GARTALIO_DA
                 + "AND c.COD_ESTADO_SUNAT = '101' AND IFNULL(c.TICKET_ID_RECEP_SUNAT, '') = '' AND DATE(c.FEC_EMIS) = @emis AND DATE(c.FEC_GENER_BAJA) = @baja ORDER BY c.NUM_CPE",
                 new MySqlParameter("@cli", pcodcli), new MySqlParameter("@tipo", TipoCpe), new MySqlParameter("@emis", fechaemis_min), new MySqlParameter("@baja", fechagen_baja));
         }
-        public bool ObtenerCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
+        public bool ObtenerCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT * FROM tbl_cpe_cabecera_guia_remision WHERE NUM_CPE = @num", new MySqlParameter("@num", pnumcpe));
+        }
         public bool ObtenerConteoRegistrosProcesoDA(string p0, ref DataTable dtLotes) { throw new NotImplementedException(); }
         public bool ObtenerCreditoCuotaDA(ref DataTable dt, string pnumcpe)
         {
@@ -93,14 +112,22 @@ namespace GARTALIO_DA
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT *, IMPORTE_TOTAL_ITEM AS SUBTOTAL FROM tbl_cpe_det_cabecera WHERE NUM_CPE = @num ORDER BY NUM_LIN_ITEM",
                 new MySqlParameter("@num", pnumcpe));
         }
-        public bool ObtenerDetCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe) { throw new NotImplementedException(); }
+        public bool ObtenerDetCabecera_GUIAREMISION_DA(ref DataTable dt, string pnumcpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT * FROM tbl_cpe_det_guia_remision WHERE NUM_CPE = @num ORDER BY NUM_LIN_ITEM", new MySqlParameter("@num", pnumcpe));
+        }
         /// <summary>Lineas del documento pnumcpe (clave de la BD intermedia) del cliente.</summary>
         public bool ObtenerDetCabecera_INTERMEDIA_DA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT *, IMPORTE_TOTAL_ITEM AS SUBTOTAL FROM tbl_inter_detalle WHERE NUM_CPE_INTERMEDIA = @num AND COD_CLIENTE_EMIS = @cli ORDER BY NUM_LIN_ITEM",
                 new MySqlParameter("@num", pnumcpe), new MySqlParameter("@cli", codCli));
         }
-        public bool ObtenerDetCabecera_RETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli) { throw new NotImplementedException(); }
+        /// <summary>Documentos relacionados y pagos del comprobante de retencion.</summary>
+        public bool ObtenerDetCabecera_RETDA(ref DataTable dt, string TipoCpe, string pnumcpe, string codCli)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT * FROM tbl_cpe_det_ret WHERE NUM_CPE = @num AND COD_CLIENTE_EMIS = @cli ORDER BY NUM_LIN_ITEM",
+                new MySqlParameter("@num", pnumcpe), new MySqlParameter("@cli", codCli));
+        }
         public bool ObtenerIdCabecera(ref DataTable dtNumCpe, string tipCpe, string serie, string correlativo, string cliente)
         {
             return new ClsConexionMysql().EjecutarConsulta(ref dtNumCpe, "SELECT NUM_CPE FROM tbl_cpe_cabecera WHERE COD_TIP_CPE = @tipo AND TXT_SERIE = @serie AND TXT_CORRELATIVO = @corr AND COD_CLIENTE_EMIS = @cli",

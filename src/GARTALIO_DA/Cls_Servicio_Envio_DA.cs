@@ -101,7 +101,22 @@ namespace GARTALIO_DA
                 + "AND FLAG_NUM_INT < (SELECT IFNULL(MAX(CAST(TXT_VALOR_PARAMETRO AS SIGNED)), 0) FROM tbl_parametros WHERE COD_CLIENTE = @cli AND COD_PARAMETRO = '020') ORDER BY NUM_CPE",
                 new MySqlParameter("@cli", cliente));
         }
-        public bool ObtenerReintentosEnvioGuiaRemisionDA(ref DataTable dtPendientesEnvio, string cliente) { throw new NotImplementedException(); }
-        public bool ObtenerReintentosEnvioRETDA(ref DataTable dtPendientesEnvio, string cliente) { throw new NotImplementedException(); }
+        /// <summary>Guias de remision del cliente aun sin respuesta de SUNAT, por debajo del limite de intentos (020).</summary>
+        public bool ObtenerReintentosEnvioGuiaRemisionDA(ref DataTable dtPendientesEnvio, string cliente)
+        {
+            return Pendientes(ref dtPendientesEnvio, "tbl_cpe_cabecera_guia_remision", cliente);
+        }
+        /// <summary>Comprobantes de retencion del cliente aun sin respuesta de SUNAT, por debajo del limite de intentos (020).</summary>
+        public bool ObtenerReintentosEnvioRETDA(ref DataTable dtPendientesEnvio, string cliente)
+        {
+            return Pendientes(ref dtPendientesEnvio, "tbl_cpe_cabecera_ret", cliente);
+        }
+
+        private static bool Pendientes(ref DataTable dt, string tabla, string cliente)
+        {
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT COD_TIP_CPE, NUM_CPE FROM " + tabla + " WHERE COD_CLIENTE_EMIS = @cli AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT <> '104' "
+                + "AND FLAG_NUM_INT < (SELECT IFNULL(MAX(CAST(TXT_VALOR_PARAMETRO AS SIGNED)), 0) FROM tbl_parametros WHERE COD_CLIENTE = @cli AND COD_PARAMETRO = '020') ORDER BY NUM_CPE",
+                new MySqlParameter("@cli", cliente));
+        }
     }
 }

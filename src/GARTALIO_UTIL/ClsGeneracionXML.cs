@@ -40,7 +40,7 @@ namespace GARTALIO_UTIL
         {
             byte[] xml = File.ReadAllBytes(Path.Combine(clienteParametros.VRutaTemplateFirmado, cabecera.NOMBRE_ARCHIVO + ".XML"));
             string carpeta = Cls_GuardarXML_PDF.CarpetaDocumentos(cabecera.NUM_RUC_EMIS, Convert.ToDateTime(cabecera.FEC_EMIS));
-            return Registrar(cabecera, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, xml, cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
+            return Registrar(cabecera.NUM_CPE, cabecera.FLAG_NUM_INT, cabecera.NOMBRE_ARCHIVO, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, xml, cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
         }
 
         /// <summary>
@@ -52,11 +52,80 @@ namespace GARTALIO_UTIL
             XElement documento = ArmarDocumento(cabecera, detalles, creditoCuotas, anticipos);
             XmlDocument xml = Firmar(documento, clienteParametros);
             string carpeta = Guardar(xml, cabecera.NOMBRE_ARCHIVO, cabecera.NUM_RUC_EMIS, Convert.ToDateTime(cabecera.FEC_EMIS), clienteParametros);
-            return Registrar(cabecera, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, Encoding.UTF8.GetBytes(xml.OuterXml), cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
+            return Registrar(cabecera.NUM_CPE, cabecera.FLAG_NUM_INT, cabecera.NOMBRE_ARCHIVO, clienteParametros, EnviarArchivo(clienteParametros.VServiceWS, clienteParametros.VServiceMe, Encoding.UTF8.GetBytes(xml.OuterXml), cabecera.NOMBRE_ARCHIVO, carpeta, clienteParametros));
         }
 
-        public bool GeneracionXmlGuiaRemision(FAC_CABECERA_GUIA_REMISION obj_cab, List<FAC_DET_CABECERA_GUIA_REMISION> obj_lista, FAC_PARAMETROS obj_param, string pnumcpe) { throw new NotImplementedException(); }
-        public bool GeneracionXmlRET(FAC_CABECERA_RET_BE obj_cab, List<FAC_DET_CABECERA_RET_BE> obj_detalle, ref FAC_PARAMETROS obj_param, ref string pathrd, ref string xmluniquecod, string hdntipoCpe, string pnumcpe) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Guia de remision (DespatchAdvice) del remitente: arma, firma, guarda, envia con sendBill al
+        /// servicio de guias (037) y registra la respuesta en su tabla.
+        /// </summary>
+        public bool GeneracionXmlGuiaRemision(FAC_CABECERA_GUIA_REMISION obj_cab, List<FAC_DET_CABECERA_GUIA_REMISION> obj_lista, FAC_PARAMETROS obj_param, string pnumcpe)
+        {
+            XNamespace ns = "urn:oasis:names:specification:ubl:schema:xsd:DespatchAdvice-2";
+            string nombre = obj_cab.NUM_RUC_REM + "-" + obj_cab.COD_TIP_CPE + "-" + obj_cab.TXT_SERIE + "-" + obj_cab.TXT_CORRELATIVO;
+            XElement Direccion(string elemento, string ubigeo, string linea) => Cac(elemento, Cbc("ID", ubigeo), Cac("AddressLine", Cbc("Line", linea)));
+            XElement documento = Raiz(ns.NamespaceName, "DespatchAdvice", Cbc("UBLVersionID", "2.1"), Cbc("CustomizationID", "1.0"),
+                Cbc("ID", obj_cab.TXT_SERIE + "-" + obj_cab.TXT_CORRELATIVO), Cbc("IssueDate", obj_cab.FEC_EMIS), Cbc("IssueTime", obj_cab.HORA_EMIS),
+                Cbc("DespatchAdviceTypeCode", obj_cab.COD_TIP_CPE), string.IsNullOrEmpty(obj_cab.OBSERVACIONES) ? null : Cbc("Note", obj_cab.OBSERVACIONES),
+                Firma(obj_cab.NUM_RUC_REM, obj_cab.NOM_RZN_SOC_REM),
+                Parte("DespatchSupplierParty", obj_cab.COD_TIP_NIF_REM, obj_cab.NUM_RUC_REM, obj_cab.NOM_RZN_SOC_REM),
+                Parte("DeliveryCustomerParty", obj_cab.COD_TIP_NIF_DEST, obj_cab.NUM_RUC_DEST, obj_cab.NOM_RZN_SOC_DEST),
+                Cac("Shipment", Cbc("ID", "1"), Cbc("HandlingCode", obj_cab.COD_MOT_TRASALADO), Cbc("HandlingInstructions", obj_cab.TXT_DESC_MOTIV_TRAS),
+                    new XElement(cbc + "GrossWeightMeasure", new XAttribute("unitCode", obj_cab.COD_UNID_PESO_BRUTO ?? ""), obj_cab.MNT_TOT_PESO_BRUTO.ToString("0.00", Inv)),
+                    Cac("ShipmentStage", Cbc("TransportModeCode", obj_cab.TRANS_COD_TIP_MODALIDAD), Cac("TransitPeriod", Cbc("StartDate", obj_cab.TRANS_FEC_INI)),
+                        Cac("CarrierParty", Cac("PartyIdentification", new XElement(cbc + "ID", new XAttribute("schemeID", obj_cab.TRANS_COD_TIP_NIF ?? ""), obj_cab.TRANS_TXT_RUC)),
+                            Cac("PartyLegalEntity", Cbc("RegistrationName", obj_cab.TRANS_TXT_NOMBRE))),
+                        Cac("DriverPerson", new XElement(cbc + "ID", new XAttribute("schemeID", obj_cab.TRANS_CONDUCT_COD_TIP_NIF ?? ""), obj_cab.TRANS_CONDUCT_NUM_IDEN))),
+                    Cac("Delivery", Direccion("DeliveryAddress", obj_cab.COD_UBI_LLEGADA, obj_cab.TXT_DOMICILIO_LLEGADA),
+                        Cac("Despatch", Direccion("DespatchAddress", obj_cab.COD_UBI_PARTIDA, obj_cab.TXT_DOMICILIO_PARTIDA))),
+                    Cac("TransportHandlingUnit", Cac("TransportEquipment", Cbc("ID", obj_cab.TRANS_TXT_PLACA)))),
+                obj_lista.Select(d => Cac("DespatchLine", Cbc("ID", d.NUM_LIN_ITEM),
+                    new XElement(cbc + "DeliveredQuantity", new XAttribute("unitCode", d.COD_UNID_ITEM ?? ""), d.CANT_UNID_ITEM.ToString("0.##########", Inv)),
+                    Cac("OrderLineReference", Cbc("LineID", d.NUM_LIN_ITEM)),
+                    Cac("Item", Cbc("Description", d.TXT_DESCR_ITEM), Cac("SellersItemIdentification", Cbc("ID", d.COD_ITEM)),
+                        string.IsNullOrEmpty(d.COD_PROD_SUNAT) ? null : Cac("CommodityClassification", Cbc("ItemClassificationCode", d.COD_PROD_SUNAT))))));
+            XmlDocument xml = Firmar(documento, obj_param);
+            string carpeta = Guardar(xml, nombre, obj_cab.NUM_RUC_REM, Convert.ToDateTime(obj_cab.FEC_EMIS), obj_param);
+            return Registrar(pnumcpe, obj_cab.FLAG_NUM_INT, nombre, obj_param, EnviarArchivo(obj_param.WsUrlServiceBillGR, obj_param.VServiceMe, Encoding.UTF8.GetBytes(xml.OuterXml), nombre, carpeta, obj_param),
+                "tbl_cpe_cabecera_guia_remision");
+        }
+
+        /// <summary>
+        /// Comprobante de retencion (Retention) del agente: arma, firma, guarda, envia con sendBill al
+        /// servicio de retenciones (034) y registra la respuesta en su tabla. pathrd queda con la ruta de la
+        /// respuesta y xmluniquecod con el resumen (DigestValue) de la firma.
+        /// </summary>
+        public bool GeneracionXmlRET(FAC_CABECERA_RET_BE obj_cab, List<FAC_DET_CABECERA_RET_BE> obj_detalle, ref FAC_PARAMETROS obj_param, ref string pathrd, ref string xmluniquecod, string hdntipoCpe, string pnumcpe)
+        {
+            string nombre = obj_cab.NUM_RUC_EMIS + "-" + hdntipoCpe + "-" + obj_cab.TXT_SERIE + "-" + obj_cab.TXT_CORRELATIVO;
+            XElement M(string elemento, string moneda, string valor, XNamespace espacio = null) =>
+                new XElement((espacio ?? cbc) + elemento, new XAttribute("currencyID", moneda ?? "PEN"), Num(valor).ToString("0.00", Inv));
+            XElement Direccion(string ubigeo, string direccion, string urbanizacion, string provincia, string departamento, string distrito, string pais) =>
+                Cac("PostalAddress", Cbc("ID", ubigeo), Cbc("StreetName", direccion), Cbc("CitySubdivisionName", urbanizacion), Cbc("CityName", provincia),
+                    Cbc("CountrySubentity", departamento), Cbc("District", distrito), Cac("Country", Cbc("IdentificationCode", pais)));
+            XElement documento = Raiz("urn:sunat:names:specification:ubl:peru:schema:xsd:Retention-1", "Retention", Cbc("UBLVersionID", "2.0"), Cbc("CustomizationID", "1.0"),
+                Firma(obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS), Cbc("ID", obj_cab.TXT_SERIE + "-" + obj_cab.TXT_CORRELATIVO), Cbc("IssueDate", obj_cab.FEC_EMIS),
+                Parte("AgentParty", obj_cab.COD_TIP_NIF_EMIS, obj_cab.NUM_RUC_EMIS, obj_cab.NOM_RZN_SOC_EMIS, Cac("PartyName", Cbc("Name", obj_cab.NOM_COMER_EMIS)),
+                    Direccion(obj_cab.COD_UBIGEO_EMIS, obj_cab.TXT_DMCL_FISC_EMIS, obj_cab.TXT_URB_EMIS, obj_cab.TXT_PROV_EMIS, obj_cab.TXT_DPTO_EMIS, obj_cab.TXT_DISTR_EMIS, obj_cab.TXT_COD_PAIS_EMIS)),
+                Parte("ReceiverParty", obj_cab.COD_TIP_NIF_PROV, obj_cab.NUM_IDEN_PROV, obj_cab.NOM_RZN_SOC_PROV,
+                    Direccion(obj_cab.COD_UBI_PROV, obj_cab.TXT_DMCL_FISC_PROV, obj_cab.TXT_URB_PROV, obj_cab.TXT_PROV_PROV, obj_cab.TXT_DPTO_PROV, obj_cab.TXT_DISTR_PROV, obj_cab.TXT_COD_PAIS_PROV)),
+                new XElement(sac + "SUNATRetentionSystemCode", obj_cab.TXT_TASA), new XElement(sac + "SUNATRetentionPercent", obj_cab.TXT_PERCENT_TASA),
+                Cbc("Note", string.IsNullOrEmpty(obj_cab.OBSERVACIONES) ? obj_cab.TXT_TOTAL_EN_LETRAS : obj_cab.OBSERVACIONES),
+                M("TotalInvoiceAmount", obj_cab.COD_MND, obj_cab.MNT_TOT_RETENIDO), M("SUNATTotalPaid", obj_cab.COD_MND, obj_cab.MNT_TOT_PAGADO, sac),
+                obj_detalle.Select(d => new XElement(sac + "SUNATRetentionDocumentReference",
+                    new XElement(cbc + "ID", new XAttribute("schemeID", d.COD_TIP_CPE), d.TXT_SERIE_REL + "-" + d.TXT_CORRELATIVO_REL), Cbc("IssueDate", d.FEC_EMIS_RELAC),
+                    M("TotalInvoiceAmount", d.COD_MND_RELAC, d.MNT_TOTAL_RELAC),
+                    Cac("Payment", Cbc("ID", d.TXT_NUMERO_PAGO_RELAC), M("PaidAmount", d.COD_MND_RELAC, d.MNT_TOT_SIN_RETENCION), Cbc("PaidDate", d.FEC_PAGO_RELAC)),
+                    new XElement(sac + "SUNATRetentionInformation", M("SUNATRetentionAmount", obj_cab.COD_MND, d.MNT_TOT_RETENIDO, sac), new XElement(sac + "SUNATRetentionDate", d.FEC_RETENCION),
+                        M("SUNATNetTotalPaid", obj_cab.COD_MND, d.MNT_TOT_NETO_PAGADO, sac),
+                        Cac("ExchangeRate", Cbc("SourceCurrencyCode", d.COD_MND_RELAC), Cbc("TargetCurrencyCode", obj_cab.COD_MND), Cbc("CalculationRate", d.TIPO_CAMBIO), Cbc("Date", d.FEC_TIPO_CAMBIO))))));
+            XmlDocument xml = Firmar(documento, obj_param);
+            string carpeta = Guardar(xml, nombre, obj_cab.NUM_RUC_EMIS, Convert.ToDateTime(obj_cab.FEC_EMIS), obj_param);
+            pathrd = Path.Combine(carpeta, nombre + "-R.XML");
+            xmluniquecod = xml.GetElementsByTagName("DigestValue")[0].InnerText;
+            return Registrar(pnumcpe, obj_cab.FLAG_NUM_INT, nombre, obj_param, EnviarArchivo(obj_param.WsUrlServiceBillRet1, obj_param.VServiceMe, Encoding.UTF8.GetBytes(xml.OuterXml), nombre, carpeta, obj_param),
+                "tbl_cpe_cabecera_ret");
+        }
 
         /// <summary>
         /// Resumen diario (SummaryDocuments RC-fecha de generacion-numero) de las boletas y notas de serie
@@ -195,16 +264,17 @@ namespace GARTALIO_UTIL
         }
 
         /// <summary>
-        /// Guarda la respuesta en tbl_cpe_cabecera y suma el intento. Sin respuesta, el documento
-        /// sigue pendiente ("01") hasta llegar al limite de intentos (020), y entonces queda en "104".
+        /// Guarda la respuesta en la tabla del documento (tbl_cpe_cabecera si no se da otra) y suma el
+        /// intento. Sin respuesta, el documento sigue pendiente ("01") hasta llegar al limite de intentos
+        /// (020), y entonces queda en "104".
         /// </summary>
-        private static bool Registrar(FAC_CABECERA cabecera, FAC_PARAMETROS parametros, (string Estado, string Codigo, string Mensaje) respuesta)
+        private static bool Registrar(string numCpe, string intentos, string nombre, FAC_PARAMETROS parametros, (string Estado, string Codigo, string Mensaje) respuesta, string tabla = "tbl_cpe_cabecera")
         {
             string estadoSunat = respuesta.Estado;
             if (estadoSunat == null)
-                estadoSunat = Entero(cabecera.FLAG_NUM_INT) + 1 >= Entero(parametros.Vflagnumintentos) ? "104" : "";
-            new ClsCpe_Cabecera_DA().ActualizarRespuestaSunat_DA(cabecera.NUM_CPE, respuesta.Estado == null ? "01" : "02", estadoSunat, respuesta.Codigo, respuesta.Mensaje);
-            ClsLog.Debug(string.Format("Respuesta SUNAT {0}: {1} {2} {3}", cabecera.NOMBRE_ARCHIVO, estadoSunat, respuesta.Codigo, respuesta.Mensaje));
+                estadoSunat = Entero(intentos) + 1 >= Entero(parametros.Vflagnumintentos) ? "104" : "";
+            new ClsCpe_Cabecera_DA().ActualizarRespuestaSunat_DA(numCpe, respuesta.Estado == null ? "01" : "02", estadoSunat, respuesta.Codigo, respuesta.Mensaje, tabla);
+            ClsLog.Debug(string.Format("Respuesta SUNAT {0}: {1} {2} {3}", nombre, estadoSunat, respuesta.Codigo, respuesta.Mensaje));
             return respuesta.Estado != null;
         }
 

@@ -245,6 +245,87 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             Assert.Equal(new[] { "F028" }, Guardado($"RA-{Dia}-1").Descendants().Where(e => e.Name.LocalName == "DocumentSerialID").Select(e => e.Value));
         }
 
+        /// <summary>Comprobante de retencion emitido hace dias, con dos facturas relacionadas; sin sus archivos.</summary>
+        private static string Retencion(int numCpe, string automatico, int dias)
+        {
+            string fecha = DateTime.Today.AddDays(-dias).ToString("yyyy-MM-dd");
+            BaseDatos.Ejecutar($@"INSERT INTO tbl_cpe_cabecera_ret (NUM_CPE, COD_MND, COD_CLIENTE_EMIS, TXT_SERIE, TXT_CORRELATIVO, NUM_IDEN_PROV, COD_TIP_NIF_PROV,
+  NOM_RZN_SOC_PROV, COD_UBI_PROV, TXT_DMCL_FISC_PROV, TXT_COD_PAIS_PROV, TXT_TASA, TXT_PERCENT_TASA, FLAG_ENVIO_AUTOMATICO, MNT_TOT_RETENIDO, MNT_TOT_PAGADO, FEC_EMIS)
+VALUES ({numCpe}, 'PEN', '1', 'R008', '00000001', '20600000002', '6', 'PROVEEDOR S.A.', '150101', 'AV. LIMA 1', 'PE', '01', '3.00', '{automatico}', 9, 291, '{fecha}');
+INSERT INTO tbl_cpe_det_ret (NUM_CPE, NUM_LIN_ITEM, COD_CLIENTE_EMIS, COD_TIP_CPE, TXT_SERIE_REL, TXT_CORRELATIVO_REL, FEC_EMIS_REL, COD_MND, MNT_TOTAL_REL,
+  TIPO_CAMBIO, FEC_TIPO_CAMBIO, MNT_SIN_RETENCION, NUM_PAGO, FECHA_PAGO, MNT_RETENIDO, MNT_TOT_NETO_PAGADO, FEC_RETENCION) VALUES
+({numCpe}, 1, '1', '01', 'F108', '00000010', '{fecha}', 'PEN', 100, 1, '{fecha}', 100, '1', '{fecha}', 3, 97, '{fecha}'),
+({numCpe}, 2, '1', '01', 'F108', '00000011', '{fecha}', 'PEN', 200, 1, '{fecha}', 200, '1', '{fecha}', 6, 194, '{fecha}');");
+            string carpeta = Path.Combine("/var/tmp/talletia/documentos/20100000001", DateTime.Today.AddDays(-dias).ToString("yyyy/M/d"));
+            Directory.CreateDirectory(carpeta);
+            foreach (string sufijo in new[] { ".XML", "-R.XML" })
+                File.Delete(Path.Combine(carpeta, "20100000001-20-R008-00000001" + sufijo));
+            return Path.Combine(carpeta, "20100000001-20-R008-00000001");
+        }
+
+        private static DataRow EstadoEn(string tabla, int numCpe)
+        {
+            return new ClsConexionMysql().EjecutarConsulta($"SELECT COD_ESTADO_DOC, COD_ESTADO_SUNAT, COD_RPTA_ENVIO_SUNAT, FLAG_NUM_INT, FECHA_ENVIO_SUNAT FROM {tabla} WHERE NUM_CPE = {numCpe}").Rows[0];
+        }
+
+        [Fact]
+        public void EnvioMasivo_Ret_RetencionConDosDocumentos_AceptadaConXmlYCdr()
+        {
+            string archivo = Retencion(801, "1", 0);
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Ret_Sunat_BL("1"));
+
+            DataRow fila = EstadoEn("tbl_cpe_cabecera_ret", 801);
+            Assert.Equal("02", fila["COD_ESTADO_DOC"]);
+            Assert.Equal("101", fila["COD_ESTADO_SUNAT"]);
+            Assert.Equal("0", fila["COD_RPTA_ENVIO_SUNAT"]);
+            Assert.Equal(1, fila["FLAG_NUM_INT"]);
+            XDocument retencion = XDocument.Load(archivo + ".XML");
+            Assert.Equal(new[] { "F108-00000010", "F108-00000011" }, retencion.Root.Elements().Where(e => e.Name.LocalName == "SUNATRetentionDocumentReference")
+                .Select(e => e.Elements().First().Value));
+            Assert.Contains(XDocument.Load(archivo + "-R.XML").Descendants(), e => e.Name.LocalName == "ReferenceID" && e.Value == "R008-00000001");
+        }
+
+        [Fact]
+        public void EnvioMasivo_Ret_SinEnvioAutomatico_EsperaLosDiasDe035()
+        {
+            BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = '2' WHERE COD_PARAMETRO = '035'");
+            Retencion(802, "0", 1);
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Ret_Sunat_BL("1"));
+            Assert.Equal("", EstadoEn("tbl_cpe_cabecera_ret", 802)["COD_ESTADO_SUNAT"]);
+            Assert.Equal(0, EstadoEn("tbl_cpe_cabecera_ret", 802)["FLAG_NUM_INT"]);
+
+            BaseDatos.Ejecutar("DELETE FROM tbl_cpe_cabecera_ret; DELETE FROM tbl_cpe_det_ret;");
+            string archivo = Retencion(802, "0", 2);
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo_Ret_Sunat_BL("1"));
+            Assert.Equal("101", EstadoEn("tbl_cpe_cabecera_ret", 802)["COD_ESTADO_SUNAT"]);
+            Assert.True(File.Exists(archivo + "-R.XML"));
+        }
+
+        [Fact]
+        public void EnvioMasivoGuiaRemision_GuiaConDosLineas_AceptadaConXmlYCdr()
+        {
+            BaseDatos.Ejecutar($@"INSERT INTO tbl_cpe_cabecera_guia_remision (NUM_CPE, COD_TIP_CPE, COD_CLIENTE_EMIS, TXT_SERIE, TXT_CORRELATIVO, NUM_RUC_REM, NOM_RZN_SOC_REM,
+  COD_TIP_NIF_REM, NUM_RUC_DEST, NOM_RZN_SOC_DEST, COD_TIP_NIF_DEST, FEC_EMIS, HORA_EMIS, COD_UBI_PARTIDA, TXT_DOMICILIO_PARTIDA, COD_UBI_LLEGADA, TXT_DOMICILIO_LLEGADA,
+  TRANS_FEC_INI, TRANS_COD_TIP_MODALIDAD, COD_UNID_PESO_BRUTO, MNT_TOT_PESO_BRUTO, COD_MOT_TRASALADO, TXT_DESC_MOTIV_TRAS, TRANS_TXT_PLACA)
+VALUES (811, '09', '1', 'T008', '00000001', '20100000001', 'EMPRESA LOCAL S.A.C.', '6', '20600000002', 'CLIENTE S.A.', '6', '{Hoy}', '10:00:00', '150101',
+  'AV. PRINCIPAL 123', '150102', 'AV. DESTINO 9', '{Hoy}', '02', 'KGM', 25.5, '01', 'Venta', 'ABC123');
+INSERT INTO tbl_cpe_det_guia_remision (NUM_CPE, COD_CLIENTE_EMIS, NUM_LIN_ITEM, COD_ITEM, COD_UNID_ITEM, TXT_DESCR_ITEM, CANT_UNID_ITEM) VALUES
+(811, '1', 1, 'A1', 'NIU', 'Producto A', 2), (811, '1', 2, 'B1', 'NIU', 'Producto B', 1);");
+            string archivo = Path.Combine(Almacen, "20100000001-09-T008-00000001");
+            File.Delete(archivo + "-R.XML");
+
+            Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivoGuiaRemision_Sunat_BL("1"));
+
+            DataRow fila = EstadoEn("tbl_cpe_cabecera_guia_remision", 811);
+            Assert.Equal("02", fila["COD_ESTADO_DOC"]);
+            Assert.Equal("101", fila["COD_ESTADO_SUNAT"]);
+            Assert.False(fila["FECHA_ENVIO_SUNAT"] is DBNull);
+            Assert.Equal(2, XDocument.Load(archivo + ".XML").Root.Elements().Count(e => e.Name.LocalName == "DespatchLine"));
+            Assert.True(File.Exists(archivo + "-R.XML"));
+        }
+
         /// <summary>Cambia un ajuste en la configuracion de la prueba y devuelve el valor anterior.</summary>
         private static string CambiarAjuste(string clave, string valor)
         {
