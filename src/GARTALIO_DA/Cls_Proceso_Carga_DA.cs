@@ -77,7 +77,7 @@ namespace GARTALIO_DA
         }
         public bool ObjConsulta_Cargar_Anticipo_DA(ref DataTable Otbl, string pnumcpe)
         {
-            return Consultar(ref Otbl, "SELECT * FROM tbl_inter_anticipo WHERE NUM_CPE_INTERMEDIA = @num", new MySqlParameter("@num", pnumcpe));
+            return ObjClsConsultaAnticipo_Intermedia_DA(ref Otbl, pnumcpe);
         }
         public bool ObjConsulta_Cargar_Anticipos_DA(ref DataTable Otbl, string pnumcpe)
         {

@@ -96,10 +96,7 @@ namespace GARTALIO_DA
         /// </summary>
         public bool ObtenerReintentosEnvioDA(ref DataTable dtPendientesEnvio, string cliente)
         {
-            return new ClsConexionMysql().EjecutarConsulta(ref dtPendientesEnvio, "SELECT COD_TIP_CPE, NUM_CPE FROM tbl_cpe_cabecera WHERE COD_CLIENTE_EMIS = @cli "
-                + "AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT <> '104' AND (COD_TIP_CPE = '01' OR (COD_TIP_CPE IN ('07', '08') AND TXT_SERIE LIKE 'F%')) "
-                + "AND FLAG_NUM_INT < (SELECT IFNULL(MAX(CAST(TXT_VALOR_PARAMETRO AS SIGNED)), 0) FROM tbl_parametros WHERE COD_CLIENTE = @cli AND COD_PARAMETRO = '020') ORDER BY NUM_CPE",
-                new MySqlParameter("@cli", cliente));
+            return Pendientes(ref dtPendientesEnvio, "tbl_cpe_cabecera", cliente, "AND (COD_TIP_CPE = '01' OR (COD_TIP_CPE IN ('07', '08') AND TXT_SERIE LIKE 'F%')) ");
         }
         /// <summary>Guias de remision del cliente aun sin respuesta de SUNAT, por debajo del limite de intentos (020).</summary>
         public bool ObtenerReintentosEnvioGuiaRemisionDA(ref DataTable dtPendientesEnvio, string cliente)
@@ -112,9 +109,9 @@ namespace GARTALIO_DA
             return Pendientes(ref dtPendientesEnvio, "tbl_cpe_cabecera_ret", cliente);
         }
 
-        private static bool Pendientes(ref DataTable dt, string tabla, string cliente)
+        private static bool Pendientes(ref DataTable dt, string tabla, string cliente, string filtro = "")
         {
-            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT COD_TIP_CPE, NUM_CPE FROM " + tabla + " WHERE COD_CLIENTE_EMIS = @cli AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT <> '104' "
+            return new ClsConexionMysql().EjecutarConsulta(ref dt, "SELECT COD_TIP_CPE, NUM_CPE FROM " + tabla + " WHERE COD_CLIENTE_EMIS = @cli AND COD_ESTADO_DOC = '01' AND COD_ESTADO_SUNAT <> '104' " + filtro
                 + "AND FLAG_NUM_INT < (SELECT IFNULL(MAX(CAST(TXT_VALOR_PARAMETRO AS SIGNED)), 0) FROM tbl_parametros WHERE COD_CLIENTE = @cli AND COD_PARAMETRO = '020') ORDER BY NUM_CPE",
                 new MySqlParameter("@cli", cliente));
         }
