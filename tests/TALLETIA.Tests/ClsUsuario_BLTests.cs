@@ -17,6 +17,8 @@ namespace TALLETIA.Tests
 
             Assert.True(usuario.ObtenerUsuarioBL("admin", "admin"));
             Assert.False(usuario.ObtenerUsuarioBL("admin", "otra"));
+            Assert.False(usuario.ObtenerUsuarioBL("admin", "ADMIN"));
+            Assert.False(usuario.ObtenerUsuarioBL("admin", "admin "));
             Assert.False(usuario.ObtenerUsuarioBL("nadie", "admin"));
         }
 
