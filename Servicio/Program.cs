@@ -32,8 +32,15 @@ namespace Servicio
 
             string tipoLectura = ConfigurationManager.AppSettings["tipo_lectura"];
             _log.Info("Etapa 1: lectura de archivos de los clientes (" + tipoLectura + ")");
-            ClsIntegracionLectura.VerificarYLeer(tipoLectura);
-            _log.Info("Etapa 1 terminada");
+            try
+            {
+                ClsIntegracionLectura.VerificarYLeer(tipoLectura);
+                _log.Info("Etapa 1 terminada");
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Etapa 1: fallo la lectura de archivos", ex);
+            }
 
             CargarAlPortal(cliente);
 

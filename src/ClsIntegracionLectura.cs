@@ -15,7 +15,7 @@ namespace TALLETIA
 
         /// <summary>
         /// Chooses a reader by type name, ignoring case; unknown values fall back to the plain text
-        /// reader. Every exception, including one from LeerArchivos, is swallowed here.
+        /// reader. An exception, including one from LeerArchivos, is logged and passed on to the caller.
         /// </summary>
         public static void VerificarYLeer(string tipoArchivoLectura)
         {
@@ -46,7 +46,11 @@ namespace TALLETIA
 
                 leer.LeerArchivos();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                ClsLog.Debug(ex.ToString());
+                throw;
+            }
         }
 
         #region Metodos para guardar log

@@ -22,8 +22,8 @@ namespace TALLETIA
         /// <returns>Obtiene el resultado de la funcion</returns>
         public bool ObtenerParametros_BL(ref FAC_PARAMETROS oParametros_BE, string pcodcliente)
         {
-            // Returns false only when an exception is raised; the exception is logged and fields
-            // already copied stay set on the object.
+            // Returns false when the query fails or an exception is raised; the exception is logged
+            // and fields already copied stay set on the object.
             bool bResultado = false;
 
             Cls_Parametros_DA cPArametros_DA = new Cls_Parametros_DA();
@@ -31,8 +31,7 @@ namespace TALLETIA
 
             try
             {
-                // The data-access result is overwritten below, so a failed query that leaves the
-                // table empty still ends with true and the object unchanged.
+                // A failed query leaves the table empty, the object unchanged and the result false.
                 bResultado = cPArametros_DA.ObtenerParametrosDA(ref dtDatos, pcodcliente);
 
                 // Each row sets at most one field; codes with no branch, such as 023, are ignored.
@@ -160,9 +159,8 @@ namespace TALLETIA
 
                 }
 
-                // Reached even with zero rows, so true means "no exception", not "parameters
-                // found".
-                bResultado = true;
+                // With zero rows the query result stays true: true means the query ran, not
+                // "parameters found".
 
 
             }
@@ -191,8 +189,8 @@ namespace TALLETIA
             try
             {
 
-                // As in ObtenerParametros_BL, this result is replaced by true further down
-                // whenever no exception occurs.
+                // As in ObtenerParametros_BL, this result is what the method returns when no
+                // exception occurs.
                 bResultado = cPArametros_DA.ObtenerParametrosINTERMEDIA_DA(ref dtDatos, pcodcliente);
 
                 foreach (DataRow dtrow in dtDatos.Rows)
@@ -304,13 +302,12 @@ namespace TALLETIA
                         oParametros_BE.VNombreRetencion = dtrow["TXT_VALOR_PARAMETRO"].ToString();
                 }
 
-             
-                bResultado = true;
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _log.Error(ex);
                 bResultado = false;
             }
 

@@ -30,6 +30,8 @@ namespace TALLETIA
 
                 foreach (DataRow row in dtClientesPortal.Rows)
                 {
+                    try
+                    {
                     ClsLog.Debug($"- Cliente N°: {row["COD_CLIENTE"].ToString()}");
 
                     var parametros = new FAC_PARAMETROS();
@@ -38,7 +40,7 @@ namespace TALLETIA
 
                     // The pattern requires the client's tax id followed by at least one more
                     // character before ".json"; GetFiles throws if VRutaFiles is missing, which
-                    // the outer catch logs and ends the run for all remaining clients.
+                    // is logged for this client and the run goes on with the next one.
                     var files = Directory.GetFiles(parametros.VRutaFiles, $"{row["NUM_RUC_EMIS"].ToString()}?*.json");
 
                     ClsLog.Debug($"- Archivos a procesar del cliente: {files.Count().ToString()}");
@@ -145,12 +147,17 @@ namespace TALLETIA
                             ClsLog.Debug($"- Se termino de procesar con una excepcion, archivo: {fileName}");
                         }
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        ClsLog.Debug(ex.ToString());
+                    }
                 }
             }
             catch (Exception ex)
             {
-                // Reached only by failures outside the per-file handler, such as reading clients,
-                // parameters or the folder listing; the whole run stops there.
+                // Reached only by a failure reading the client list; a failure for one client,
+                // such as its parameters or folder listing, is logged in the loop.
                 ClsLog.Debug(ex.Message);
                 ClsLog.Debug(ex.ToString());
             }

@@ -26,8 +26,8 @@ namespace TALLETIA
 
         /// <summary>
         /// A failure outside the per-file handler, such as a missing folder or a failed database
-        /// query, ends up in the outer catch and stops the rest of the run, including every client
-        /// after the one that failed.
+        /// query, is logged for that client and the run goes on with the next client; only a
+        /// failure reading the client list ends up in the outer catch.
         /// </summary>
         public override void LeerArchivos()
         {
@@ -45,6 +45,8 @@ namespace TALLETIA
 
                 foreach (DataRow drClientes in dtClientesPortal.Rows)
                 {
+                    try
+                    {
                     // A new parameter object and extension list are made for each client, so paths
                     // and extensions from one client never carry over to the next.
                     FAC_PARAMETROS obj = new FAC_PARAMETROS();
@@ -694,6 +696,11 @@ namespace TALLETIA
                                 }
                             }
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        ClsLog.Debug(ex.ToString());
                     }
                 }
             }

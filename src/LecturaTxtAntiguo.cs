@@ -15,9 +15,9 @@ namespace TALLETIA
     public class LecturaTxtAntiguo : ClsIntegracionLectura
     {
         /// <summary>
-        /// Any exception not caught per line ends the whole run for all remaining clients and is
-        /// only logged. Examples are a missing folder in GetFiles or a line shorter than two
-        /// characters.
+        /// Any exception not caught per line, such as a missing folder in GetFiles, is logged and
+        /// the run goes on with the next client. A line shorter than two characters sends its file
+        /// to the error folder.
         /// </summary>
         public override void LeerArchivos()
         {
@@ -36,6 +36,8 @@ namespace TALLETIA
                 GARTALIO_UTIL.ClsLog.Debug("Cantidad de clientes:" + dtClientes.Rows.Count);
                 foreach (DataRow ite in dtClientes.Rows)
                 {
+                    try
+                    {
                     FAC_PARAMETROS obj_FAC_PARAMETROS = new FAC_PARAMETROS();
                     List<DATOS> Extenssiones = new List<DATOS>();
                     GARTALIO_UTIL.ClsLog.Debug("Cliente N°:" + ite["COD_CLIENTE"].ToString());
@@ -83,12 +85,11 @@ namespace TALLETIA
                                     //Declara las variables
                                     List<FAC_DET_CABECERA_INTER> lstFAC_DET_CABECERA_INTER = new List<FAC_DET_CABECERA_INTER>();
                                     FAC_CABECERA_INTER Lista_Buzon = new FAC_CABECERA_INTER();
-                                    // This runs before the per-line try. A line shorter than two
-                                    // characters therefore reaches the outer catch and stops the
-                                    // run instead of moving the file to the error folder.
-                                    String TipoCuerpo = lstLinea[i].ToString().Substring(0, 2);
                                     try
                                     {
+                                        // A line shorter than two characters throws here and the
+                                        // file goes to the error folder.
+                                        String TipoCuerpo = lstLinea[i].ToString().Substring(0, 2);
 
                                         // Invoice and receipt header. Offsets are fixed; the last
                                         // field ends at 2568, so the line must be at least 2568
@@ -501,6 +502,11 @@ namespace TALLETIA
                             }
 
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        GARTALIO_UTIL.ClsLog.Debug(ex.ToString());
                     }
                 }
                 

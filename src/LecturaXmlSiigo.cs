@@ -50,6 +50,8 @@ namespace TALLETIA
             // Each portal client is processed with its own RUC, code and folder set.
             foreach (DataRow cliente in dtDatosClientes.AsEnumerable())
             {
+                try
+                {
 
                 // The RUC and client code from the database are what every file header in this
                 // client's folder is checked against.
@@ -82,8 +84,9 @@ namespace TALLETIA
                         // mark.
                         str_r = new StreamReader(oFiles[j], true);
                         // DTDs are prohibited and no resolver is set, so entity declarations are
-                        // rejected and no external resources are fetched while parsing.
-                        using (XmlReader xmlLector = XmlReader.Create(str_r, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                        // rejected and no external resources are fetched while parsing. Disposing
+                        // the reader closes the file, also when parsing fails.
+                        using (XmlReader xmlLector = XmlReader.Create(str_r, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true }))
                         {
                             DsDataFile.ReadXml(xmlLector, XmlReadMode.Auto);
                         }
@@ -341,6 +344,11 @@ namespace TALLETIA
                     }
 
 
+                }
+                }
+                catch (Exception ex)
+                {
+                    GARTALIO_UTIL.ClsLog.Debug(ex.ToString());
                 }
             }
 
@@ -682,7 +690,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                GARTALIO_UTIL.ClsLog.Debug(ex.ToString());
                 return false;
             }
         }
@@ -880,7 +888,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                GARTALIO_UTIL.ClsLog.Debug(ex.ToString());
                 return false;
             }
         }

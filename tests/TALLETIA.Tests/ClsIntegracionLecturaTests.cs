@@ -1,4 +1,5 @@
 using GARTALIO_DA;
+using System;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -24,6 +25,9 @@ namespace TALLETIA.Tests
                     Directory.Delete(Raiz + carpeta, true);
                 Directory.CreateDirectory(Raiz + carpeta);
             }
+            // Un cliente anterior al local cuya carpeta de entrada no existe: no detiene la lectura de los demas.
+            BaseDatos.Ejecutar("INSERT INTO tbl_cliente (COD_CLIENTE, NUM_RUC_EMIS) VALUES (-1, '20999999990'); " +
+                "INSERT INTO tbl_parametros VALUES (-1, '041', '/var/tmp/talletia/no-existe/');");
         }
 
         private static void Archivo(string nombre, params string[] lineas) => File.WriteAllLines(Raiz + "entrada/" + nombre, lineas);
@@ -92,6 +96,7 @@ namespace TALLETIA.Tests
             Assert.Contains("ya esta registrado", File.ReadAllText(Raiz + "observados/" + Ruc + "-F001-101-bis.txt"));
             Assert.Equal(new[] { Ruc + "-ajeno.txt" }, En("errores"));
             Assert.Equal(new[] { "01 F001 00000101  2 1180.00 1" }, Cabeceras());
+            Assert.Throws<NullReferenceException>(() => ClsIntegracionLectura.VerificarYLeer(null));
         }
 
         [Fact]
@@ -117,11 +122,13 @@ namespace TALLETIA.Tests
             Archivo(Ruc + "-RA-2.txt", Fijo(144, (0, "CB"), (2, "2026-12-01"), (12, "2026-12-02"), (22, "01"), (24, "F002"), (28, "CB"), (30, "1"), (34, "00000001"), (42, "01"), (44, "ERROR")));
             ClsIntegracionLectura.VerificarYLeer("antiguotxt");
             Archivo(Ruc + "-F002-1-bis.txt", factura, detalle);
+            Archivo(Ruc + "-F002-2.txt", "", factura, detalle);
 
             ClsIntegracionLectura.VerificarYLeer("antiguotxt");
 
             Assert.Equal(new[] { Ruc + "-F002-1.txt", Ruc + "-FC02-1.txt", Ruc + "-RA-2.txt" }, En("procesados"));
             Assert.Equal(new[] { Ruc + "-F002-1-bis.txt" }, En("observados"));
+            Assert.Equal(new[] { Ruc + "-F002-2.txt" }, En("errores"));
             Assert.Equal(new[] { "01 F002 00000001  2 118.00 1", "01 F002 00000001 CB 2 0.00 0", "07 FC02 00000001  2 118.00 1" }, Cabeceras());
         }
 
