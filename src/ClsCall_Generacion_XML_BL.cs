@@ -336,6 +336,7 @@ namespace TALLETIA
                 // Auditar Error
                 GARTALIO_UTIL.ClsLog.Debug("1 - Error en segunda fase: " + ex.ToString());
                 GARTALIO_UTIL.ClsLog.Debug("2 - Error en segunda fase: " + ex.Message);
+                val_result = false;
             }
 
             return val_result;
@@ -416,9 +417,9 @@ namespace TALLETIA
                 }
                 val_result = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // The exception is discarded without logging; callers see only false.
+                GARTALIO_UTIL.ClsLog.Debug("Error en fase 3: " + ex.ToString());
                 val_result = false;
             }
 
@@ -484,21 +485,21 @@ namespace TALLETIA
 
                         list_num.RemoveAll(x => x.VALID_RECH == "104");
 
-                        // Errors inside this try, including a failed build, are swallowed, so the
-                        // method still returns true.
+                        // Errors inside this try, including a failed build, are logged and the
+                        // method returns false.
                         val_result = obj_generar_xml.GeneracionXmlbaja(obj_cab, obj_detalle, list_num, obj_param, hdntipoCpe, fechagen_baja, cod_cli);
 
                         if (val_result == false)
                             throw new InvalidOperationException("Fallo Generar XMl");
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        GARTALIO_UTIL.ClsLog.Debug("C.B error al generar el XML: " + ex.ToString());
+                        val_result = false;
                     }
                 }
-                // Also reached when detail loading returned false; then no XML is built, yet the
-                // result is true.
-                val_result = true;
+                // When detail loading returned false no XML is built and the result stays false.
             }
             catch (Exception fail)
             {

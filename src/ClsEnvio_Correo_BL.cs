@@ -121,7 +121,7 @@ namespace TALLETIA
                 FAC_CABECERA Cabecera = lcabecera[i];
                 try
                 {
-                    MailMessage mail = new MailMessage();
+                    using MailMessage mail = new MailMessage();
                     string xml = string.Empty,
                         cdr = string.Empty,
                         pdf = string.Empty,
@@ -255,8 +255,8 @@ namespace TALLETIA
                         // even though the mail went out.
                         bool estado = ClsConsultaMysql_BL.ActualizarEstadoCorreo_BL(Cabecera.NUM_CPE, Cabecera.COD_TIP_CPE, codCli);
                         ClsLog.Debug("Actualizacion flag_correo a '1' porque si se logro enviar, resultado: " + estado);
-                        // Dispose runs only on success; on an exception the message and its file
-                        // handles stay open until collected.
+                        // On an exception the using declaration disposes the message and its
+                        // file handles when this document's try block is left.
                         mail.Attachments.Dispose();
                         mail.Dispose();
                     }

@@ -86,7 +86,7 @@ namespace TALLETIA
 
 
         /// <summary>
-        /// Any exception here, including a failed query or an unparseable date, is swallowed and
+        /// Any exception here, including a failed query or an unparseable date, is logged and
         /// turns into false. Rows added to listacab before the failure stay in it, so callers may
         /// get a partial list with a false result.
         /// </summary>
@@ -184,9 +184,9 @@ namespace TALLETIA
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ClsLog.Debug(ex.ToString());
                 procesoOK = false;
             }
             return procesoOK;
@@ -194,8 +194,7 @@ namespace TALLETIA
 
 
         /// <summary>
-        /// The result reflects only the update of the last row, because every iteration overwrites
-        /// procesoOK. An empty list returns false.
+        /// Returns true only when every row's update succeeded. An empty list returns false.
         /// </summary>
         public bool ActualizarFlag_RespBL(List<FAC_CABECERA> listacab, string codCli)
         {
@@ -208,6 +207,7 @@ namespace TALLETIA
                 // Rows are updated one at a time with no enclosing transaction. If a row fails
                 // part way through, the rows before it stay updated, the loop stops, and the
                 // method returns false.
+                procesoOK = listacab.Count > 0;
                 for (int row = 0; row < listacab.Count; row++)
                 {
 
@@ -221,13 +221,14 @@ namespace TALLETIA
 
                     // Calling ToString on a null property throws. The catch below turns that into
                     // a false return, and the rows after it are skipped.
-                    procesoOK = oClsConsultasMysql_DA.ActualizarFlag_RespDA(listacab[row].COD_TIP_CPE.ToString(), listacab[row].EST_PROCESO.ToString(), listacab[row].NUM_CPE.ToString(), listacab[row].FK_NUM_CPE_INTERMEDIA.ToString(), codCli);
+                    procesoOK &= oClsConsultasMysql_DA.ActualizarFlag_RespDA(listacab[row].COD_TIP_CPE.ToString(), listacab[row].EST_PROCESO.ToString(), listacab[row].NUM_CPE.ToString(), listacab[row].FK_NUM_CPE_INTERMEDIA.ToString(), codCli);
                     Debug("Se actualizo NUM_CPE: " + listacab[row].NUM_CPE);
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ClsLog.Debug(ex.ToString());
                 procesoOK = false;
             }
             return procesoOK;
@@ -236,7 +237,7 @@ namespace TALLETIA
 
         /// <summary>
         /// Withholding receipts are read here. The scenario filter is not passed, and failures are
-        /// swallowed into false in the same way as ConsultaResp_EnvioSunat_BL.
+        /// logged and turned into false in the same way as ConsultaResp_EnvioSunat_BL.
         /// </summary>
         public bool ConsultaResp_EnvioSunat_Retencion_BL(ref List<FAC_CABECERA_RET_BE> listacab, string codCli)
         {
@@ -327,8 +328,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                ex.ToString();
-
+                ClsLog.Debug(ex.ToString());
                 procesoOK = false;
             }
             return procesoOK;
@@ -336,7 +336,7 @@ namespace TALLETIA
 
 
         /// <summary>
-        /// As with ActualizarFlag_RespBL, only the last row's result is returned, and an empty list
+        /// As with ActualizarFlag_RespBL, true means every row was updated, and an empty list
         /// returns false. The update is keyed by the intermediate number and does not use NUM_CPE.
         /// </summary>
         public bool ActualizarFlag_RespRetencionBL(List<FAC_CABECERA_RET_BE> listacab, string codCli)
@@ -349,6 +349,7 @@ namespace TALLETIA
 
             try
             {
+                procesoOK = listacab.Count > 0;
                 for (int row = 0; row < listacab.Count; row++)
                 {
                     string cod_tip_cpe = listacab[row].COD_TIP_CPE.ToString();
@@ -356,13 +357,13 @@ namespace TALLETIA
                     string fk_num_cpe_intermedia = listacab[row].FK_NUM_CPE_INTERMEDIA.ToString();
                     // The calls are not transactional, so any rows updated before an exception
                     // stay updated.
-                    procesoOK = oClsConsultasMysql_DA.ActualizarFlag_RespRetencionDA(cod_tip_cpe, est_proceso, fk_num_cpe_intermedia, codCli);
+                    procesoOK &= oClsConsultasMysql_DA.ActualizarFlag_RespRetencionDA(cod_tip_cpe, est_proceso, fk_num_cpe_intermedia, codCli);
                 }
 
             }
             catch (Exception ex1)
             {
-                ex1.ToString();
+                ClsLog.Debug(ex1.ToString());
                 procesoOK = false;
             }
             return procesoOK;

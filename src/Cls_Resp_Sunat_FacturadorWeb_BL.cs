@@ -34,13 +34,14 @@ namespace TALLETIA
         //ObjUpdateEstado_SUNAT_FACTURADOR_WEB
         public static Boolean ObjUpdateEstado_SUNAT_FACTURADOR_WEB_BL(IList<FAC_CABECERA> listacab)
         {
-            // Returns the result of the last header's update only, so an earlier false is
-            // overwritten by a later true. An empty list writes nothing and returns false.
+            // Returns true only when every header's update succeeded. An empty list writes
+            // nothing and returns false.
             Boolean flat = false;
             try
             {
                 // Each header is written by its own call. If one throws, the headers before it
                 // stay updated, the rest are skipped, and the method returns false.
+                flat = listacab.Count > 0;
                 for (int iCont = 0; iCont < listacab.Count; iCont++)
                 {
                     // These ToString calls need non-null values. A null reference here throws and
@@ -131,7 +132,7 @@ namespace TALLETIA
                     // Like the key fields above, a null reference here throws and ends the loop.
                     string num_cpe_intermedia = listacab[iCont].FK_NUM_CPE_INTERMEDIA.ToString();
 
-                    flat = new Cls_Resp_Sunat_FacturadorWeb_DA().ObjActualizarEstado_RespSunatFacturadorWeb_DA(cod_tipo_cpe, sFechaEnvioSUNAT, sTicketID, sFecRecepSUNAT, sFecGeneDOCSUNAT, sCodRptaEnvSUNAT,
+                    flat &= new Cls_Resp_Sunat_FacturadorWeb_DA().ObjActualizarEstado_RespSunatFacturadorWeb_DA(cod_tipo_cpe, sFechaEnvioSUNAT, sTicketID, sFecRecepSUNAT, sFecGeneDOCSUNAT, sCodRptaEnvSUNAT,
                                                                                                     sCodEstdSUNAT, sEstProceso, sFlagCorreo, sFlagNumInt, sFecRecepDOC2, sCodCliente, sTxt_Resp, num_cpe_intermedia);
                 }
             }
@@ -152,6 +153,7 @@ namespace TALLETIA
 
             try
             {
+                flat = listacab.Count > 0;
                 for (int iCont = 0; iCont < listacab.Count; iCont++)
                 {
                     string cod_tipo_cpe = listacab[iCont].COD_TIP_CPE.ToString();
@@ -223,7 +225,7 @@ namespace TALLETIA
                         sTxt_Resp = listacab[iCont].TXT_RESP.ToString();
 
                     string num_cpe_intermedia = listacab[iCont].FK_NUM_CPE_INTERMEDIA.ToString();
-                    flat = new Cls_Resp_Sunat_FacturadorWeb_DA().ObjActualizarEstado_RespSunatFacturadorWebRetencion_DA(cod_tipo_cpe, sFechaEnvioSUNAT, sTicketID, sFecRecepSUNAT, sFecGeneDOCSUNAT, sCodRptaEnvSUNAT,
+                    flat &= new Cls_Resp_Sunat_FacturadorWeb_DA().ObjActualizarEstado_RespSunatFacturadorWebRetencion_DA(cod_tipo_cpe, sFechaEnvioSUNAT, sTicketID, sFecRecepSUNAT, sFecGeneDOCSUNAT, sCodRptaEnvSUNAT,
                                                                                                     sCodEstdSUNAT, sEstProceso, sFlagCorreo, sFlagNumInt, sFecRecepDOC2, sCodCliente, sTxt_Resp, num_cpe_intermedia);
                 }
             }

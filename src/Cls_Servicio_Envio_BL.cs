@@ -47,9 +47,9 @@ namespace TALLETIA
                 flat = this._servicioData.ObtenerReintentosEnvioDA(ref dtPendientesEnvio, cliente);
 
                 FAC_PARAMETROS parametros = new FAC_PARAMETROS();
-                // The result of this parameter lookup is not checked. Documents are sent with
-                // whatever parameters were loaded.
-                this._servicioParametros.ObtenerParametros_BL(ref parametros, cliente);
+                // A failed parameter lookup sends nothing.
+                if (!this._servicioParametros.ObtenerParametros_BL(ref parametros, cliente))
+                    throw new InvalidOperationException("Fallo al obtener Parametros");
 
                 // An exception on one document stops the loop, so later documents wait for the
                 // next run. Only the last document's result is returned.
@@ -300,9 +300,10 @@ namespace TALLETIA
                     throw new InvalidOperationException("Fallo al obtener Parametros");
                 }
 
-                // The result of the lookup is ignored. Only the row count decides whether tickets
-                // are checked.
-                ConsultaTicket_Comunicacion_Baja_BL(ref dtData,cliente);
+                // A failed lookup ends the check with false; otherwise the row count decides
+                // whether tickets are checked.
+                if (!ConsultaTicket_Comunicacion_Baja_BL(ref dtData,cliente))
+                    throw new InvalidOperationException("Fallo al consultar tickets de baja");
                 if (dtData.Rows.Count > 0)
                 {
                     foreach (DataRow item in dtData.AsEnumerable())
@@ -323,9 +324,9 @@ namespace TALLETIA
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Errors are not logged here. The caller only sees false.
+                ClsLog.Debug("Error al consultar tickets de baja: " + ex.ToString());
                 flat = false;
             }
 
@@ -373,6 +374,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
+                ClsLog.Debug("Error al consultar tickets de baja: " + ex.ToString());
                 flat = false;
             }
 
@@ -412,7 +414,7 @@ namespace TALLETIA
                 flat = new Cls_Servicio_Envio_DA().ObtenerReintentosEnvioRETDA(ref dtPendientesEnvio, cliente);
 
                 // Returns the last document's result. An exception on one document skips the rest
-                // without logging.
+                // and is logged.
                 if (dtPendientesEnvio.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dtPendientesEnvio.Rows)
@@ -427,6 +429,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
+                ClsLog.Debug("Error en fase 2: " + ex.ToString());
                 flat = false;
             }
 

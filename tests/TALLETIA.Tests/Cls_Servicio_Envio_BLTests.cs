@@ -245,6 +245,17 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             Assert.Equal(new[] { "F028" }, Guardado($"RA-{Dia}-1").Descendants().Where(e => e.Name.LocalName == "DocumentSerialID").Select(e => e.Value));
         }
 
+        [Fact]
+        public void EnvioMasivo_ResumenYBaja_SinCertificado_DevuelvenFalse()
+        {
+            Documento(704, "03", "B917", tipoNifRecp: "1");
+            FacturaConBaja(723, "F037", 1);
+            BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = 'no-existe.pfx' WHERE COD_PARAMETRO = '015'");
+
+            Assert.False(new Cls_Servicio_Envio_BL().EnvioMasivo_Resumen_Sunat_BL("1"));
+            Assert.False(new Cls_Servicio_Envio_BL().EnvioMasivo_Comunicacion_Baja_Sunat_BL("1"));
+        }
+
         /// <summary>Comprobante de retencion emitido hace dias, con dos facturas relacionadas; sin sus archivos.</summary>
         private static string Retencion(int numCpe, string automatico, int dias)
         {

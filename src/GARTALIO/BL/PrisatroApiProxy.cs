@@ -70,6 +70,7 @@ namespace GARTALIO.BL
             }
             catch (WebException wex)
             {
+                wex.Response?.Dispose();
                 _log.Error(wex);
                 return false;
             }
