@@ -122,7 +122,7 @@ namespace Servicio
             bool cargado = fCabeceras.Count == 0 || portal.Obj_Insertar_Cabecera_Facturador_PortalBL(fCabeceras, fDetalles);
             if (fCabeceras.Count > 0)
                 carga.objActualizar_Flag_Carga_Facturador_BL(fCabeceras);
-            _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (cargado ? "" : " (el ultimo con error)"));
+            _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (cargado ? "" : " (alguno con error)"));
 
             ICollection<FAC_CABECERA_GUIA_REMISION> guias = new List<FAC_CABECERA_GUIA_REMISION>();
             carga.InicioCarga_Cpes_Facturador_GuiaRemision_BL(ref guias, cliente);

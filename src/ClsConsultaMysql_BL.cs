@@ -16,14 +16,13 @@ namespace TALLETIA
     {
         /// <summary>
         /// Copies every header row of Otbl into the portal and then copies that header's lines from
-        /// the intermediate database. The return value reflects only the last insert performed, so
-        /// an earlier failed header or line is masked by a later success. numCpe_portal ends
-        /// holding the portal id of the last header inserted.
+        /// the intermediate database. The return value is true only when every insert performed
+        /// succeeded. numCpe_portal ends holding the portal id of the last header inserted.
         /// </summary>
         public bool ObjInsertarTblCabeceraMysql_BL(DataTable Otbl,ref string numCpe_portal)
         {
             // Stays false when Otbl has no rows, and in that case numCpe_portal is left unchanged.
-            bool InsertCabecera = false;
+            bool InsertCabecera = Otbl.Rows.Count > 0;
             // Both tables are created once and reused across rows through ref, so each row's call
             // repopulates them before they are read.
             DataTable dtUltimoCpe_cabecera = new DataTable();
@@ -98,7 +97,7 @@ namespace TALLETIA
                 // A new data-access object is created for every header row and is then reused for
                 // that row's detail inserts.
                 ClsConsultasMysql_DA otblConsultasMySQL= new ClsConsultasMysql_DA();
-                InsertCabecera = otblConsultasMySQL.ObjInsertarCabeceraMysql_DA(ref dtUltimoCpe_cabecera, num_cpe_intermedia, cod_tip_cpe
+                InsertCabecera &= otblConsultasMySQL.ObjInsertarCabeceraMysql_DA(ref dtUltimoCpe_cabecera, num_cpe_intermedia, cod_tip_cpe
                     , cod_mnd, cod_estado_doc, cod_estado_sunat, cod_error_sunat, cod_cliente_emis, txt_serie, txt_correlativo
                     , cod_tip_escenario, txt_placa, num_iden_recp, cod_tip_nif_recp, nom_rzn_soc_recp, txt_dmcl_fisc_receptor
                     , mnt_tot_gravadas, mnt_tot_inafectas, mnt_tot_exoneradas, mnt_tot_gratuitas, mnt_tot_des_global
@@ -117,7 +116,7 @@ namespace TALLETIA
                 // issuing client, not by the new portal id.
                 oConsultaBD_Intermedia.ObjClsConsulta_Det_BD_Intermedia_BL(ref dtUltimoCpe_detalle, Row["NUM_CPE_INTERMEDIA"].ToString(), Row["COD_CLIENTE_EMIS"].ToString());
                 // A header with no lines is still counted as inserted, and InsertCabecera keeps
-                // the header result.
+                // the results so far.
                 if (dtUltimoCpe_detalle.Rows.Count > 0)
                 {
                     foreach (DataRow detalle in dtUltimoCpe_detalle.Rows)
@@ -145,10 +144,9 @@ namespace TALLETIA
                         string fk_cod_cli_emis= detalle["COD_CLIENTE_EMIS"].ToString();
 
 
-                        // Links each line to the portal header through numCpe_portal. The result
-                        // overwrites InsertCabecera, so the method's return value tracks the
-                        // latest line insert.
-                        InsertCabecera = otblConsultasMySQL.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item, val_vta_item
+                        // Links each line to the portal header through numCpe_portal. A failed line
+                        // makes the method's return value false.
+                        InsertCabecera &= otblConsultasMySQL.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item, val_vta_item
                             , cod_tip_afect_igv, prc_vta_unit, mnt_descto, mnt_igv, txt_descr, cod_item, val_unit_item, cod_tip_sist_isc, mnt_isc_item
                             , fk_num_cpe_int, fk_cod_cli_emis, numCpe_portal);
 
@@ -160,11 +158,11 @@ namespace TALLETIA
         }
         /// <summary>
         /// Inserts each row of Otbl as a line of portal header numCpe. It returns false for an
-        /// empty table, and otherwise returns the result of the last row only.
+        /// empty table, and otherwise true only when every row was inserted.
         /// </summary>
         public bool ObjInsertarTblDetalleMysql_BL(DataTable Otbl,string numCpe)
         {
-            bool InsertarDetalle = false;
+            bool InsertarDetalle = Otbl.Rows.Count > 0;
 
             foreach (DataRow detalle in Otbl.Rows)
             {
@@ -185,7 +183,7 @@ namespace TALLETIA
                 string fk_cod_cli_emis = detalle["COD_CLIENTE_EMIS"].ToString();
 
                 ClsConsultasMysql_DA otblConsultasMySQL = new ClsConsultasMysql_DA();
-                InsertarDetalle = otblConsultasMySQL.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item, val_vta_item
+                InsertarDetalle &= otblConsultasMySQL.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item, val_vta_item
                     , cod_tip_afect_igv, prc_vta_unit, mnt_descto, mnt_igv, txt_descr, cod_item, val_unit_item, cod_tip_sist_isc, mnt_isc_item
                     , fk_num_cpe_int, fk_cod_cli_emis, numCpe);
              
@@ -195,8 +193,8 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Wraps the data-layer lookup of the latest header for a client. It returns true whenever
-        /// no exception occurs, regardless of what the data layer reported.
+        /// Wraps the data-layer lookup of the latest header for a client. It returns what the data
+        /// layer reported, and false on an exception.
         /// </summary>
         public bool objUltimoRegistroMYsqlCabecera_BL(ref DataTable Otbl, string codCli)
         {
@@ -206,7 +204,6 @@ namespace TALLETIA
             try
             {
                 respuesta = OdtConsultaMysql.objConsultaUltimoRegistroMYsql_DA(ref Otbl, codCli);
-                respuesta = true;
             }
             catch (Exception ex)
             {
@@ -218,20 +215,18 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Fills otbl with the latest line record. It always returns false, because the data-layer
-        /// result is ignored.
+        /// Fills otbl with the latest line record and returns the data-layer result.
         /// </summary>
         public bool objUltimoRegistroDetalle_BL(ref DataTable otbl)
         {
             bool respuesta = false;
             ClsConsultasMysql_DA OdtConsultaMysql = new ClsConsultasMysql_DA();
-            OdtConsultaMysql.objConsultarUltimoDetalleMYsql_DA(ref otbl);
+            respuesta = OdtConsultaMysql.objConsultarUltimoDetalleMYsql_DA(ref otbl);
             return respuesta;
         }
 
         /// <summary>
-        /// The data-layer result is overwritten, so this reports true on any non-throwing call and
-        /// false only on an exception.
+        /// Returns the data-layer result, and false on an exception.
         /// </summary>
         public bool ObjQueryInsertarCliente_BL(string numruc, string nom_rzn_social, string txt_dom_fis_emis,
                                         string txt_urb_emis, string txt_dpto_emis, string txt_prov_emis,
@@ -245,7 +240,6 @@ namespace TALLETIA
                 respuesta = OdtConsultaMysql.ObjQueryInsertarCliente_DA(numruc, nom_rzn_social, txt_dom_fis_emis,
                                 txt_urb_emis, txt_dpto_emis,
                                 txt_prov_emis, txt_distr_emis, cod_ubi_emis);
-                respuesta = true;
             }
             catch (Exception ex)
             {
@@ -257,8 +251,7 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Returns true even when the update throws, so callers cannot detect a failed client
-        /// update from this value.
+        /// Returns the data-layer result, and false when the update throws.
         /// </summary>
         public bool ObjActualizarCliente_Portal_BL(string numruc, string nom_rzn_social, string txt_dom_fis_emis,
                                                     string txt_urb_emis, string txt_dpto_emis, string txt_prov_emis,
@@ -272,19 +265,18 @@ namespace TALLETIA
                 resultado = OdtConsultaMysql.ObjActualizarCliente_Portal_DA(numruc, nom_rzn_social, txt_dom_fis_emis,
                                 txt_urb_emis, txt_dpto_emis,
                                 txt_prov_emis, txt_distr_emis, cod_ubi_emis, resolucion);
-                resultado = true;
             }
             catch (Exception ex)
             {
                 ex.ToString();
-                resultado = true;
+                resultado = false;
             }
 
             return resultado;
         }
 
         /// <summary>
-        /// Passes the data-layer result through on success, but an exception yields true.
+        /// Passes the data-layer result through on success, and an exception yields false.
         /// </summary>
         public bool ObjActualizar_Sunat_BL(string wsUser, string wsPass,
                                 string vCorreo, string vContra, string vSMTP, string vPuerto, string vSSL,
@@ -301,14 +293,14 @@ namespace TALLETIA
             catch (Exception ex)
             {
                 ex.ToString();
-                resultado = true;
+                resultado = false;
             }
 
             return resultado;
         }
 
         /// <summary>
-        /// This is the only update here whose exception path returns false. Success returns the
+        /// As in the other updates, the exception path returns false. Success returns the
         /// data-layer result.
         /// </summary>
         public bool ObjActualizarParam_Logo_DiasEnvio_SunatBL(string wsNomService, string vRutaPlantilla,
@@ -397,13 +389,10 @@ namespace TALLETIA
                         oParametros.VPuerto = dr["TXT_VALOR_PARAMETRO"].ToString();
                     }
 
-                    // The same oParametros instance is added once per row, so lista holds N
-                    // references to one object carrying the final values of all rows. With three
-                    // parameter rows, lista.Count rises by 3, and all three entries are identical.
-                    lista.Add(oParametros);
+                    // The one oParametros instance, carrying the values of all rows, is added once.
+                    if (!lista.Contains(oParametros))
+                        lista.Add(oParametros);
                 }
-                // Overrides the data-layer result with true once the loop completes.
-                respuesta = true;
             }
             catch (Exception ex)
             {

@@ -70,8 +70,7 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Returns true once the insert call returns without an exception; failures are caught and
-        /// reported only as false.
+        /// Returns the insert result; failures are caught and reported as false.
         /// </summary>
         public bool InsertaNuevoCliente_Man(string numruc, string nom_rzn_social, string txt_dom_fis_emis,string txt_urb_emis, string txt_dpto_emis, string txt_prov_emis, string txt_distr_emis, string cod_ubi_emis)
         {
@@ -80,9 +79,7 @@ namespace TALLETIA
             
             try
             {
-                obj.ObjQueryInsertarCliente_BL(numruc, nom_rzn_social, txt_dom_fis_emis, txt_urb_emis, txt_dpto_emis, txt_prov_emis, txt_distr_emis, cod_ubi_emis);
-
-                flag = true;
+                flag = obj.ObjQueryInsertarCliente_BL(numruc, nom_rzn_social, txt_dom_fis_emis, txt_urb_emis, txt_dpto_emis, txt_prov_emis, txt_distr_emis, cod_ubi_emis);
             }
             catch(Exception ex)
             {
@@ -104,8 +101,7 @@ namespace TALLETIA
             try
             {
                 
-                obj.ObjActualizarCliente_Portal_BL(numruc, nom_rzn_social, txt_dom_fis_emis, txt_urb_emis, txt_dpto_emis, txt_prov_emis, txt_distr_emis, cod_ubi_emis, resolucion);
-                flag = true;
+                flag = obj.ObjActualizarCliente_Portal_BL(numruc, nom_rzn_social, txt_dom_fis_emis, txt_urb_emis, txt_dpto_emis, txt_prov_emis, txt_distr_emis, cod_ubi_emis, resolucion);
             }
             catch (Exception ex)
             {
@@ -117,8 +113,7 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Unlike the other update methods, the result comes from the data layer rather than being
-        /// forced to true.
+        /// As in the other update methods, the result comes from the data layer.
         /// </summary>
         public bool Actualizar_Sunat_Man(ref DataTable oData, string wsUser, string wsPass, string vCorreo, string vContra, string vSMTP, string vPuerto, string vSSL, string vCorreo_Contribuyente, string cod_cli)
         {

@@ -26,9 +26,9 @@ namespace TALLETIA
             // a FormatException to the caller.
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["log"]))
             {
-                // The date part comes from DateTime.Today and the time part from DateTime.Now, in
-                // the form yyyyMMdd-HH:mm:ss.fff.
-                String time = DateTime.Today.ToString("yyyyMMdd") + "-" + DateTime.Now.ToString("HH:mm:ss.fff");
+                // Date and time come from one read of DateTime.Now, in the form
+                // yyyyMMdd-HH:mm:ss.fff.
+                String time = DateTime.Now.ToString("yyyyMMdd-HH:mm:ss.fff");
                 // AppendText creates the file if it does not exist, but the Log directory must
                 // already exist.
                 using (StreamWriter w = File.AppendText(filename))

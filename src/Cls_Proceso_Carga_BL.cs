@@ -188,15 +188,17 @@ namespace TALLETIA
                     lcabecera.Add(fcabe);
                 }
 
-                // Child rows are loaded only after every header is read. Details and instalments
-                // are appended to shared lists, and each child carries its parent's CPE number so
-                // callers can regroup them.
+                // Child rows are loaded only after every header is read. Details, instalments and
+                // advances are appended to shared lists; details and instalments carry their
+                // parent's CPE number so callers can regroup them. A failed detail load makes the
+                // result false.
                 for (int i = 0; i < lcabecera.Count; i++)
                 {
                     //Consumimos Procedimiento para Consultar(Insertar) los detalles de los Cpes                   
-                    ObjClsConsulta_Det_BD_Intermedia_BL(ref ldetalles, lcabecera[i].NUM_CPE, lcabecera[i].COD_CLIENTE_EMIS);
+                    resultado &= ObjClsConsulta_Det_BD_Intermedia_BL(ref ldetalles, lcabecera[i].NUM_CPE, lcabecera[i].COD_CLIENTE_EMIS);
                     //Consumimos Procedimiento para Consultar(Insertar) Credito Cuotas de los Cpe
                     ObjConsulta_Cargar_Credito_cuota_BL(ref lcreditocuota, lcabecera[i].NUM_CPE);
+                    ObjConsulta_Cargar_Anticipo_BL(ref lanticipo, lcabecera[i].NUM_CPE);
                 }
             }
             catch (Exception error)
@@ -253,7 +255,7 @@ namespace TALLETIA
             catch (Exception error)
             {
                 resultado = false;
-                error.ToString();
+                ClsLog.Debug(error.ToString());
             }
             return resultado;
         }
@@ -261,11 +263,12 @@ namespace TALLETIA
         /// <summary>
         /// Copies each intermediate header and its detail lines into the MySQL billing tables, one
         /// header at a time. There is no try/catch, so any failure surfaces to the caller after the
-        /// earlier rows are already written. The return value reflects only the last insert made.
+        /// earlier rows are already written. The return value is true only when every insert made
+        /// succeeded, and false for an empty table.
         /// </summary>
         public bool ObjInsertarTblCabeceraMysql_BL(DataTable Otbl, ref string numCpe_portal)
         {
-            bool resultado = false;
+            bool resultado = Otbl.Rows.Count > 0;
             DataTable Dtbl = new DataTable();
             DataTable Dtbldetalle = new DataTable();
             ClsConsultaMysql_BL objConsultaMysql = new ClsConsultaMysql_BL();//Aun no se usa los BL
@@ -339,7 +342,7 @@ namespace TALLETIA
                 ClsConsultasMysql_DA objMysqlConsulta = new ClsConsultasMysql_DA();
 
 
-                resultado = objMysqlConsulta.ObjInsertarCabeceraMysql_DA(ref Dtbl, num_cpe, cod_tip_cpe, cod_mnd, cod_estado_doc, cod_estado_sunat, cod_error_sunat,
+                resultado &= objMysqlConsulta.ObjInsertarCabeceraMysql_DA(ref Dtbl, num_cpe, cod_tip_cpe, cod_mnd, cod_estado_doc, cod_estado_sunat, cod_error_sunat,
                                                                     cod_cliente_emis, txt_serie, txt_correlativo, cod_tip_escenario, txt_placa, num_iden_recp,
                                                                     cod_tip_nif_recp, nom_rzn_soc_recp, txt_dmcl_fisc_receptor, mnt_gravadas, mnt_inafectas,
                                                                     mnt_exoneradas, mnt_gratuitas, mnt_tot_desc_gol, mnt_tot_igv, mnt_tot_igv_isc, mnt_tot_base_imponible,
@@ -378,7 +381,7 @@ namespace TALLETIA
                         // throws before the detail insert runs.
                         int NumCpe = Convert.ToInt32(row["NUM_CPE_INTERMEDIA"].ToString());
                         string codcliente = row["COD_CLIENTE_EMIS"].ToString();
-                        resultado = objMysqlConsulta.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item,
+                        resultado &= objMysqlConsulta.InsertDetalleCabecera_MYSQL_DA(num_lin_item, cod_unid_item, cant_unid_item,
                                                                                     val_vta_item, cod_tip_afect_igv_item, prc_vta_unit_item, mnt_dscto_item, mnt_igv_item,
                                                                                     txt_descr_item, cod_item, val_unit_item, cod_tip_sist_isc, mnt_isc_item, NumCpe, codcliente, numCpe_portal);
                     }
@@ -411,8 +414,9 @@ namespace TALLETIA
 
 
         /// <summary>
-        /// Marks each loaded intermediate document as loaded. NUM_CPE must be an integer string,
-        /// and a parse failure stops the loop with the earlier rows already flagged.
+        /// Marks each loaded intermediate document as loaded and returns true when every update
+        /// succeeded. NUM_CPE must be an integer string, and a parse failure stops the loop with the
+        /// earlier rows already flagged and returns false.
         /// </summary>
         public bool ActualizarFlagCarga_BL(List<FAC_CABECERA_INTER> lCabecera)
         {
@@ -425,9 +429,10 @@ namespace TALLETIA
             {
                 // Updates run one at a time with no transaction here, so a failure mid-list leaves
                 // earlier documents flagged.
+                resultado = lCabecera.Count > 0;
                 for (int i = 0; i < lCabecera.Count; i++)
                 {
-                    OPdp.ActualizarFlagCarga_DA(int.Parse(lCabecera[i].NUM_CPE));
+                    resultado &= OPdp.ActualizarFlagCarga_DA(int.Parse(lCabecera[i].NUM_CPE));
                 }
             }
             catch (Exception ex)
@@ -1432,8 +1437,8 @@ namespace TALLETIA
         }
 
         /// <summary>
-        /// Flags intermediate documents by their integer key. Only the last update's result is
-        /// returned, and an empty list returns false.
+        /// Flags intermediate documents by their integer key. True means every update succeeded,
+        /// and an empty list returns false.
         /// </summary>
         public bool ActualizarFlagCarga_Intermedia_BL(List<WS_FAC_CABECERA_INTER_BE> lCabecera)
         {
@@ -1442,9 +1447,10 @@ namespace TALLETIA
             Cls_Proceso_Carga_DA OPdp = new Cls_Proceso_Carga_DA();
             try
             {
+                resultado = lCabecera.Count > 0;
                 for (int i = 0; i < lCabecera.Count; i++)
                 {
-                    resultado = OPdp.ActualizarFlagCarga_DA(lCabecera[i].FK_NUM_CPE);
+                    resultado &= OPdp.ActualizarFlagCarga_DA(lCabecera[i].FK_NUM_CPE);
                 }
             }
             catch (Exception)

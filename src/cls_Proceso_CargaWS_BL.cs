@@ -13,9 +13,9 @@ namespace TALLETIA
          
         /// <summary>
         /// Saves each header and, when the data layer reports a nonzero key for it, the detail
-        /// lines that belong to it. The result reflects only the last header's insert, so earlier
-        /// failures are logged but not returned. An empty header list returns false without
-        /// touching the data layer.
+        /// lines that belong to it. The result is true only when every header's insert succeeded;
+        /// failures are also logged. An empty header list returns false without touching the data
+        /// layer.
         /// </summary>
         public bool Obj_Insertar_Cabecera_PortalBL(List<FAC_CABECERA_INTER> lcabeceraWS, List<FAC_DET_CABECERA_INTER> ldetallesWS)
         {
@@ -25,6 +25,7 @@ namespace TALLETIA
             try
             {
                 int flag_retorno_cab = 0;
+                rpta = lcabeceraWS.Count > 0;
 
                 for (int i = 0; i < lcabeceraWS.Count; i++)
                 {
@@ -32,7 +33,7 @@ namespace TALLETIA
                     // Every amount goes through decimal.Parse with the current culture. A null,
                     // empty or badly formatted amount throws, which ends the whole loop. Headers
                     // already saved before that point stay saved.
-                    rpta =
+                    bool insertada =
                     objdaProcesoMigracion.ObjInsertarCabeceraMysql_DA(
                         lcabeceraWS[i].NUM_CPE,
                         lcabeceraWS[i].COD_TIP_CPE,
@@ -128,6 +129,7 @@ namespace TALLETIA
                         lcabeceraWS[i].DATO_EXTRA_4,
                         lcabeceraWS[i].ESTAD_ITEM,
                         ref flag_retorno_cab);
+                    rpta &= insertada;
 
                     // These values are logged after the insert, so the log shows them even when
                     // the insert failed.
@@ -136,7 +138,7 @@ namespace TALLETIA
                     ClsLog.Debug("Intentos" + lcabeceraWS[i].FLAG_NUM_INT);
                     ClsLog.Debug("Fin Paso 3 : Insercion de Cabecera" + i + "-" + flag_retorno_cab);
 
-                    if (rpta)
+                    if (insertada)
                     { ClsLog.Debug("Cabecera insertada con exito" + i); }
                     else
                     { ClsLog.Debug("error al insertar cabecera" + i); }
@@ -186,9 +188,9 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                // The exception text is built but not logged, so a failure here leaves no trace
-                // beyond the preceding debug lines. Callers only see false.
-                ex.ToString();
+                // The exception is logged; headers saved before it stay saved and callers see
+                // false.
+                ClsLog.Debug(ex.ToString());
                 rpta = false;
             }
 
@@ -198,7 +200,7 @@ namespace TALLETIA
         /// <summary>
         /// Works like Obj_Insertar_Cabecera_PortalBL but calls the facturador-portal data methods
         /// and also sends the export and detraction fields. The same parse rules apply, and the
-        /// result again reflects only the last header.
+        /// result again is true only when every header's insert succeeded.
         /// </summary>
         public bool Obj_Insertar_Cabecera_Facturador_PortalBL(List<FAC_CABECERA_INTER> lcabeceraWS, List<FAC_DET_CABECERA_INTER> ldetallesWS)
         {
@@ -209,6 +211,7 @@ namespace TALLETIA
             try
             {
                 int flag_retorno_cab = 0;
+                rpta = lcabeceraWS.Count > 0;
 
                 for (int i = 0; i < lcabeceraWS.Count; i++)
                 {
@@ -216,7 +219,7 @@ namespace TALLETIA
                     // PESOBRUTO_EXPOR, PESONETO_EXPOR and VOLUMEN_EXPOR are parsed here as well,
                     // so those export fields must hold valid numbers even for documents that are
                     // not exports.
-                    rpta =
+                    bool insertada =
                     objdaProcesoMigracion2.ObjInsertar_Cabecera_Facturador_Portal_DA(
                         lcabeceraWS[i].FK_NUM_CPE_INTERMEDIA,
                         lcabeceraWS[i].COD_TIP_CPE,
@@ -318,13 +321,14 @@ namespace TALLETIA
                         lcabeceraWS[i].ESTAD_ITEM,
                         lcabeceraWS[i].FLAG_DETRACCION,
                         ref flag_retorno_cab);
+                    rpta &= insertada;
 
                     ClsLog.Debug("Fecha 1" + lcabeceraWS[i].FEC_EMIS);
                     ClsLog.Debug("Fecha 2" + lcabeceraWS[i].FEC_RECP_DOC1);
                     ClsLog.Debug("Intentos" + lcabeceraWS[i].FLAG_NUM_INT);
                     ClsLog.Debug("Fin Paso 3 : Insercion de Cabecera" + i + "-" + flag_retorno_cab);
 
-                    if (rpta)
+                    if (insertada)
                     { ClsLog.Debug("Cabecera insertada con exito" + i); }
                     else
                     { ClsLog.Debug("error al insertar cabecera" + i); }
@@ -366,9 +370,8 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                // As in the other method, the exception is discarded and only false reaches the
-                // caller.
-                ex.ToString();
+                // As in the other method, the exception is logged and false reaches the caller.
+                ClsLog.Debug(ex.ToString());
                 rpta = false;
             }
 
@@ -390,10 +393,9 @@ namespace TALLETIA
             activo = Convert.ToBoolean(true);
             if (activo)
             {
-                // The line prefix has the form yyyyMMdd-HH:mm:ss fff. The date part comes from
-                // DateTime.Today and the time part from DateTime.Now, which are two separate clock
-                // reads. Example: a call at 14:05:09.123 gives a prefix ending in -14:05:09 123.
-                string currentDate = DateTime.Today.ToString("yyyyMMdd") + "-" + DateTime.Now.ToString("HH:mm:ss fff");
+                // The line prefix has the form yyyyMMdd-HH:mm:ss fff, from one clock read.
+                // Example: a call at 14:05:09.123 gives a prefix ending in -14:05:09 123.
+                string currentDate = DateTime.Now.ToString("yyyyMMdd-HH:mm:ss fff");
                 using (System.IO.StreamWriter w = System.IO.File.AppendText(filename))
                 {
                     w.WriteLine(currentDate + "|" + text);
@@ -403,7 +405,7 @@ namespace TALLETIA
         }
         /// <summary>
         /// All three lists are handed to the data layer in a single call, and the order and linking
-        /// of headers, details and instalments are left entirely to it. Any exception is swallowed
+        /// of headers, details and instalments are left entirely to it. Any exception is logged
         /// and returned as false.
         /// </summary>
         public bool Obj_Insertar_Cabecera_Intermedia_PortalBL(List<WS_FAC_CABECERA_INTER_BE> lcabeceraWS, List<WS_FAC_DET_CABECERA_INTER_BE> ldetallesWS, List<WS_FAC_CREDITO_CUOTA_INTER_BE> lcreditoWS)
@@ -418,7 +420,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                ClsLog.Debug(ex.ToString());
                 rpta = false;
             }
 
@@ -441,7 +443,7 @@ namespace TALLETIA
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                ClsLog.Debug(ex.ToString());
                 rpta = false;
             }
 

@@ -48,6 +48,9 @@ namespace TALLETIA.Tests
             Assert.Equal(8, datos.Rows.Count);
 
             Assert.False(mysql.ObjQueryInsertarCliente_BL("20300000003", "OTRA", "", "", "", "", "", ""));
+            Assert.False(consultas.InsertaNuevoCliente_Man("20300000003", "OTRA", "", "", "", "", "", ""));
+            Assert.False(consultas.Actualizar_Cliente_Man_Portal(ref datos, "20300000003", "NUEVA S.A.C.", "", "", "", "", "", "0401260", ""));
+            Assert.False(consultas.Actualizar_Sunat_Man(ref datos, "USU", "clavews", "envios@nueva", "clavecorreo", "127.0.0.1", "2525", "1", "copia@nueva", "sin-codigo"));
         }
 
         [Fact]

@@ -40,15 +40,17 @@ namespace TALLETIA.Tests
         [Fact]
         public void CargaIntermediaConTexto_LlegaUnaVezYQuedaCargada()
         {
-            BaseDatos.Ejecutar(DocIntermedio(7, "00000001") + DocIntermedio(8, "00000002", 1));
+            BaseDatos.Ejecutar(DocIntermedio(7, "00000001") + DocIntermedio(8, "00000002", 1)
+                + "INSERT INTO tbl_inter_anticipo VALUES (7, 'F501', '00000099', '10', 20, '02');");
             List<FAC_CABECERA_INTER> cabeceras = new List<FAC_CABECERA_INTER>();
             List<FAC_DET_CABECERA_INTER> detalles = new List<FAC_DET_CABECERA_INTER>();
             List<FAC_CREDITO_CUOTA> cuotas = new List<FAC_CREDITO_CUOTA>();
             List<FAC_ANTICIPO_INTER> anticipos = new List<FAC_ANTICIPO_INTER>();
 
             Assert.True(carga.InicioCargadeCpesBL(ref cabeceras, ref detalles, ref cuotas, ref anticipos, "1"));
+            Assert.Equal("00000099", Assert.Single(anticipos).Txt_correlativo_anticipo);
             Assert.True(portal.Obj_Insertar_Cabecera_PortalBL(cabeceras, detalles));
-            carga.ActualizarFlagCarga_BL(cabeceras);
+            Assert.True(carga.ActualizarFlagCarga_BL(cabeceras));
 
             DataTable lineas = LineasEnPortal(7);
             Assert.Equal(new object[] { "ITEM A", "ITEM B" }, new object[] { lineas.Rows[0]["TXT_DESCR_ITEM"], lineas.Rows[1]["TXT_DESCR_ITEM"] });
@@ -61,6 +63,22 @@ namespace TALLETIA.Tests
             cabeceras.Clear();
             carga.InicioCargadeCpesBL(ref cabeceras, ref detalles, ref cuotas, ref anticipos, "1");
             Assert.Empty(cabeceras);
+        }
+
+        [Fact]
+        public void CargaIntermediaConTexto_PrimeraCabeceraYaEnElPortal_DevuelveFalse()
+        {
+            BaseDatos.Ejecutar(DocIntermedio(7, "00000001") + DocIntermedio(9, "00000003")
+                + "INSERT INTO tbl_cpe_cabecera (COD_TIP_CPE, COD_CLIENTE_EMIS, TXT_SERIE, TXT_CORRELATIVO, FEC_EMIS) VALUES ('01', '1', 'F501', '00000001', '2026-12-10');");
+            List<FAC_CABECERA_INTER> cabeceras = new List<FAC_CABECERA_INTER>();
+            List<FAC_DET_CABECERA_INTER> detalles = new List<FAC_DET_CABECERA_INTER>();
+            List<FAC_CREDITO_CUOTA> cuotas = new List<FAC_CREDITO_CUOTA>();
+            List<FAC_ANTICIPO_INTER> anticipos = new List<FAC_ANTICIPO_INTER>();
+            carga.InicioCargadeCpesBL(ref cabeceras, ref detalles, ref cuotas, ref anticipos, "1");
+
+            Assert.False(portal.Obj_Insertar_Cabecera_PortalBL(cabeceras, detalles));
+
+            Assert.Equal(2, LineasEnPortal(9).Rows.Count);
         }
 
         [Fact]
