@@ -119,7 +119,7 @@ namespace Servicio
             List<FAC_CREDITO_CUOTA> fCuotas = new List<FAC_CREDITO_CUOTA>();
             List<FAC_ANTICIPO> fAnticipos = new List<FAC_ANTICIPO>();
             carga.InicioCarga_Cpes_Facturador_BL(ref fCabeceras, ref fDetalles, ref fCuotas, ref fAnticipos, cliente);
-            bool cargado = fCabeceras.Count == 0 || portal.Obj_Insertar_Cabecera_Facturador_PortalBL(fCabeceras, fDetalles);
+            bool cargado = fCabeceras.Count == 0 || portal.Obj_InsertarCabecera_Facturador_PortalBL(fCabeceras, fDetalles, null, null);
             if (fCabeceras.Count > 0)
                 carga.objActualizar_Flag_Carga_Facturador_BL(fCabeceras);
             _log.Info("Facturador web: " + fCabeceras.Count + " comprobantes cargados al portal" + (cargado ? "" : " (alguno con error)"));

@@ -99,7 +99,8 @@ namespace TALLETIA
                     File.Copy(pathXmlOrigen, pathXmlOficial);
                     if (cabecera.FLAG_ENVIO_AUTOMATICO.Equals("1"))
                     {
-                        _preparacionEnvio.Envio_Actualizacion_GeneracionXML(cabecera, clienteParametros);
+                        if (!_preparacionEnvio.Envio_Actualizacion_GeneracionXML(cabecera, clienteParametros))
+                            throw new InvalidOperationException("Fallo Envio XMl");
                     }
                     else
                     {
@@ -108,7 +109,8 @@ namespace TALLETIA
                         blnResultado = _servicioValidacionEmision.ValidaDiasEmisionCPES(Convert.ToDateTime(cabecera.FEC_EMIS), Int32.Parse(clienteParametros.VFlagDiasFacturaBoleta));
                         if (blnResultado)
                         {
-                            _preparacionEnvio.Envio_Actualizacion_GeneracionXML(cabecera, clienteParametros);
+                            if (!_preparacionEnvio.Envio_Actualizacion_GeneracionXML(cabecera, clienteParametros))
+                                throw new InvalidOperationException("Fallo Envio XMl");
                         }
                     }
                 }

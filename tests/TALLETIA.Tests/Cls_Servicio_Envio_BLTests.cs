@@ -122,12 +122,13 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             new Cls_Servicio_Envio_BL().EnvioMasivo("1");
             string xml = Path.Combine(Almacen, "20100000001-01-F706-00000001.XML");
             byte[] guardado = File.ReadAllBytes(xml);
-            BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = 'http://127.0.0.1:5080/sunat/billService' WHERE COD_PARAMETRO = '001';"
-                + "UPDATE tbl_cpe_cabecera SET NOM_RZN_SOC_RECP = 'OTRO NOMBRE' WHERE NUM_CPE = 605");
 
             string anterior = CambiarAjuste("usar_el_mismo_xml_envio", "si");
             try
             {
+                Assert.False(new Cls_Servicio_Envio_BL().EnvioMasivo("1"));
+                BaseDatos.Ejecutar("UPDATE tbl_parametros SET TXT_VALOR_PARAMETRO = 'http://127.0.0.1:5080/sunat/billService' WHERE COD_PARAMETRO = '001';"
+                    + "UPDATE tbl_cpe_cabecera SET NOM_RZN_SOC_RECP = 'OTRO NOMBRE' WHERE NUM_CPE = 605");
                 Assert.True(new Cls_Servicio_Envio_BL().EnvioMasivo("1"));
             }
             finally
@@ -136,7 +137,7 @@ INSERT INTO tbl_cpe_credito_cuota (NUM_CPE, NUM_CUOTA, MNT_CRDT_CTA, FCHA_CTA) V
             }
 
             Assert.Equal("101", Estado(605)["COD_ESTADO_SUNAT"]);
-            Assert.Equal(2, Estado(605)["FLAG_NUM_INT"]);
+            Assert.Equal(3, Estado(605)["FLAG_NUM_INT"]);
             Assert.Equal(guardado, File.ReadAllBytes(xml));
             Assert.True(File.Exists(Path.Combine(Almacen, "20100000001-01-F706-00000001-R.XML")));
         }
